@@ -1,0 +1,16 @@
+using SQLite4Unity3d;
+using System.Collections.Generic;
+
+public class Dictionary{
+
+    public Dictionary() {
+    }
+
+    [PrimaryKey]
+    public string Words { get; private set; }
+
+    public override string ToString()
+    {
+        return string.Format("{0}", Words);
+    }
+}

@@ -1,0 +1,18 @@
+#region using
+
+
+#endregion using
+
+namespace SimpleJSON
+{
+    /// <summary>
+    /// Static entry point that hands parsing to JSONNode.Parse.
+    /// </summary>
+    public static class JSON
+    {
+        public static JSONNode Parse(string aJSON)
+        {
+            return JSONNode.Parse(aJSON);
+        }
+    }
+}
