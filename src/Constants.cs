@@ -28,6 +28,7 @@ public class Constants : MonoBehaviour {
 	public static int defaultMoney = 1000;
 	public static int defaultHint = 0;
 	public static int hintPrice = 50;
+	public static int minNumberOfLetterInWord = 3;
 	/// <summary>
 	/// Debug builds make unlocking all levels nearly free for testing.
 	/// </summary>

@@ -139,6 +139,22 @@ public abstract class CustomGridMaker<TCell> : MonoBehaviour where TCell : TileC
         return path.Distinct().ToList();
     }
 
+    /// <summary>
+    /// The path through the given points in order, each consecutive pair joined as above.
+    /// </summary>
+    protected List<RectPoint> GetCellsInRange(LinkedList<RectPoint> points)
+    {
+        var path = points.Take(1).ToList();
+        for (var node = points.First; node != null && node.Next != null; node = node.Next)
+        {
+            path.AddRange(grid.AStar(node.Value, node.Next.Value,
+                (RectPoint p, RectPoint q) => p.DistanceFrom(q), cell => true,
+                (RectPoint p, RectPoint q) => 1));
+        }
+
+        return path.Distinct().ToList();
+    }
+
     #endregion
 
     #region WordSearch

@@ -7,7 +7,7 @@ public class Dictionary{
     }
 
     [PrimaryKey]
-    public string Words { get; private set; }
+    public string Words { get; set; }
 
     public override string ToString()
     {

@@ -300,7 +300,7 @@ public class LevelManager : Singleton<LevelManager> {
 
             foreach (KeyValuePair<string, bool> entry in targetDisplay) {
                 GameObject go = Instantiate(targetPrefab);
-                Target.Status status = entry.Value ? Target.Status.DoneJudgement : Target.Status.DoneStar;
+                Target.Status status = entry.Value ? Target.Status.Completed : Target.Status.NotCompleted;
                 go.GetComponent<Target>().SetTarget(status, entry.Key);
                 popup.AddGameObject(Popup.Element.Body, go);
             }
@@ -502,7 +502,7 @@ public class LevelManager : Singleton<LevelManager> {
     /*
      * If User clicked from Gameboard, fromGameBoard should be true, else false
      */
-    public void GoToMap(bool fromGameBoard) {
+    public void GoToMap(bool fromGameBoard = false) {
         if (fromGameBoard == true) {
             // IF USER IS COMING FROM GAMEPLAY BOARD, NO NEED TO REGISTER FOR BACK BUTTON 
             // THAT WAS REGISTERED WHILE COMING TO BOARD

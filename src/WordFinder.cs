@@ -326,6 +326,10 @@ public partial class WordFinder : CustomGridMaker<LetterTextTile> {
             selectedPoints.Clear();
             selectedPoints.AddFirst(clickedPoint);
         }
+
+        if (selectedPoints.Count >= 2 && SelectedWord() != null) {
+            Submit();
+        }
     }
 
     /// <summary>

@@ -352,6 +352,14 @@ public class WordMaker : CustomGridMaker<LetterTextTile>
         newWordText.text = string.Empty;
     }
 
+    private void ChangeSelectedCellsTextColor(Color color)
+    {
+        foreach (RectPoint p in selectedPoints)
+        {
+            Grid[p].Color = color;
+        }
+    }
+
     private void UpdateValidWordsText(string word = null)
     {
         if (word != null)

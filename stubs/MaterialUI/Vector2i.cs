@@ -1,0 +1,15 @@
+// Stands in for MaterialUI's Vector2i (an integer pair).
+namespace MaterialUI
+{
+    public struct Vector2i
+    {
+        public int x;
+        public int y;
+
+        public Vector2i(int x, int y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// Stands in for the game's Map scene(s), built in code.
+namespace Scenes {
+    static class Map {
+        public static void Register() {
+        }
+    }
+}
