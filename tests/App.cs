@@ -17,6 +17,8 @@ public static class App {
     public static BackendServer Backend { get; private set; }
     /// <summary>The tip that the resource loader showed at start.</summary>
     public static string BootTip { get; private set; }
+    /// <summary>The titles of the popups open once the Menu was up.</summary>
+    public static string[] BootPopups { get; private set; }
 
     /// <summary>Starts the game once, from the first scene up to the Menu, on a fresh data folder.</summary>
     public static void Boot() {
@@ -37,6 +39,7 @@ public static class App {
             return SceneManager.GetActiveScene().name == "Menu";
         });
         Frames(5);
+        BootPopups = Popups().Select(p => p.title != null ? p.title.text : p.name).ToArray();
     }
 
     public static void Frames(int n) {

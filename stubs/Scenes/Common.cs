@@ -25,6 +25,7 @@ namespace Scenes {
             Menu.Register();
             Map.Register();
             Boards.Register();
+            Tools.Register();
         }
     }
 
