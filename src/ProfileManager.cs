@@ -52,7 +52,7 @@ public class ProfileManager : Singleton<ProfileManager> {
         () => {
             // Money is reset to zero before the bonus is added, so the balance after the gift is
             // exactly defaultMoney.
-            PlayerPrefsX.SetInt("money", 0);
+            Money = 0;
             AddMoney(Constants.defaultMoney);
             welcomeMoneyAdded = true;
         });

@@ -61,12 +61,13 @@ public class StartTests {
         Assert.Contains("Hey!", App.BootPopups);
         App.Load("Menu");
         PlayGamesPlatform.Instance.SignOut();
-        ProfileManager.Instance.Money = 0;
+        ProfileManager.Instance.Money = 105;
 
         EngineHost.Run(() => PlayGamesHelper.RequestForLogin());
         App.Click(App.Popup("Hey!").cancel);
         App.Click(App.Popup("Welcome Bonus!").ok);
 
+        // The gift sets the balance to exactly 1,000, whatever it was.
         Assert.Equal(1000, ProfileManager.Instance.Money);
         Assert.True(ProfileManager.Instance.WelcomeMoneyAdded);
     }

@@ -534,7 +534,10 @@ namespace UnityEngine {
             switch (c.waitFor) {
                 case WaitForSeconds _: return Time.now >= c.until;
                 case Coroutine other: return other.done;
-                case CustomYieldInstruction y: return !(waitingOutside |= y.keepWaiting);
+                case CustomYieldInstruction y:
+                    bool waiting = y.keepWaiting;
+                    waitingOutside |= waiting;
+                    return !waiting;
                 case AsyncOperation op: return op.isDone;
                 default: return true;
             }
