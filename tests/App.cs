@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Backend;
+using Gamelogic.Grids;
 using Scenes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -81,6 +82,10 @@ public static class App {
         return UnityEngine.Object.FindObjectsOfType<Popup>();
     }
 
+    public static bool HasPopup(string title) {
+        return Popups().Any(p => p.title != null && p.title.text == title);
+    }
+
     public static Popup Popup(string title) {
         var popup = Popups().LastOrDefault(p => p.title != null && p.title.text == title);
         Assert.True(popup != null, "no popup \"" + title + "\"; open: " + string.Join(", ", Popups().Select(p => p.title != null ? p.title.text : p.name)));
@@ -105,17 +110,55 @@ public static class App {
         Frames(1);
     }
 
-    /// <summary>Presses at the first point, moves through the others and releases at the last.</summary>
+    /// <summary>
+    /// Presses at the first point, moves a little inside it as a finger does, then through the
+    /// others, and releases at the last.
+    /// </summary>
     public static void Drag(params Vector3[] points) {
         Input.SetMousePosition(points[0]);
         Frames(1);
         Input.SetMouseButton(0, true);
         Frames(1);
-        foreach (var point in points.Skip(1)) {
+        foreach (var point in new[] { points[0] + new Vector3(8, 8, 0) }.Concat(points.Skip(1))) {
             Input.SetMousePosition(point);
             Frames(1);
         }
         Input.SetMouseButton(0, false);
         Frames(2);
+    }
+
+    /// <summary>
+    /// Starts level n of map 1 as Retry and Next do (from a board or the Menu): OK on its targets
+    /// popup; skips its tutorial unless asked not to.
+    /// </summary>
+    public static void Play(int level, bool skipTutorial = true) {
+        Boot();
+        if (SceneManager.GetActiveScene().name == "Map") {
+            Load("Menu");
+        }
+        var old = GameObject.Find("Grid");
+        EngineHost.Run(() => LevelManager.Instance.LoadLevel(1, level));
+        Until(() => GameObject.Find("Grid") != null && !ReferenceEquals(GameObject.Find("Grid"), old) && HasPopup("Level " + level));
+        Click(Popup("Level " + level).ok);
+        Frames(2);
+        var tutorial = UnityEngine.Object.FindObjectOfType<Tutorial>();
+        if (skipTutorial && tutorial != null) {
+            Click(tutorial.skip);
+        }
+        Frames(1);
+    }
+
+    /// <summary>The board's cell at grid point (x, y).</summary>
+    public static Transform Cell(int x, int y) {
+        return GameObject.Find("Grid").transform.Find(new RectPoint(x, y).ToString());
+    }
+
+    public static Vector3 At((int x, int y) cell) {
+        return Cell(cell.x, cell.y).position;
+    }
+
+    /// <summary>A swipe through the board's cells.</summary>
+    public static void Swipe(params (int x, int y)[] cells) {
+        Drag(cells.Select(At).ToArray());
     }
 }

@@ -1,7 +1,5 @@
 using System.Linq;
-using Gamelogic.Grids;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -10,47 +8,14 @@ using Xunit;
 /// over the grid's cells.
 /// </summary>
 public class BoardTests {
-    /// <summary>Starts level n of map 1 as the game does and skips the tutorial if one shows.</summary>
-    static void Play(int level) {
+    /// <summary>Sound on: the games' sounds are part of what they show.</summary>
+    public BoardTests() {
         App.Boot();
         EngineHost.Run(() => ProfileManager.Instance.Settings.SoundEnabled = true);
-        // From the Map a level opens its targets popup first (MapTests); the boards join from elsewhere.
-        if (SceneManager.GetActiveScene().name == "Map") {
-            App.Load("Menu");
-        }
-        var old = GameObject.Find("Grid");
-        EngineHost.Run(() => LevelManager.Instance.LoadLevel(1, level));
-        string title = "Level " + level;
-        App.Until(() => {
-            var grid = GameObject.Find("Grid");
-            return grid != null && !ReferenceEquals(grid, old) && App.Popups().Any(p => p.title != null && p.title.text == title);
-        });
-        App.Click(App.Popup(title).ok);
-        App.Frames(2);
-        var tutorial = Object.FindObjectOfType<Tutorial>();
-        if (tutorial != null) {
-            App.Click(tutorial.skip);
-        }
-        App.Frames(1);
-    }
-
-    static Transform Cell(int x, int y) {
-        return GameObject.Find("Grid").transform.Find(new RectPoint(x, y).ToString());
-    }
-
-    static Vector3 At((int x, int y) cell) {
-        return Cell(cell.x, cell.y).position;
     }
 
     static string Score {
         get { return App.Find<Text>("ScoreText").text; }
-    }
-
-    /// <summary>A swipe through the cells; it starts by moving inside its first cell, as a finger does.</summary>
-    static void Swipe(params (int x, int y)[] cells) {
-        var points = cells.Select(At).ToList();
-        points.Insert(1, points[0] + new Vector3(8, 8, 0));
-        App.Drag(points.ToArray());
     }
 
     static LetterButtonTile Tray(string letter) {
@@ -61,12 +26,12 @@ public class BoardTests {
     static void Place(string letters, params (int x, int y)[] cells) {
         for (int i = 0; i < letters.Length; i++) {
             App.Click(Tray(letters[i].ToString()).GetComponent<Button>());
-            App.Tap(At(cells[i]));
+            App.Tap(App.At(cells[i]));
         }
     }
 
     static LetterButtonTile Tile(int x, int y) {
-        return Cell(x, y).GetComponent<LetterButtonTile>();
+        return App.Cell(x, y).GetComponent<LetterButtonTile>();
     }
 
     static (int, int)[] Row(int x, int y0, int y1) {
@@ -87,7 +52,7 @@ public class BoardTests {
 
     [Fact]
     public void FindTheAnswer_RightAnswersCountUntilTheLevelEnds() {
-        Play(4);
+        App.Play(4);
         Assert.Equal("Name the three primary colors", App.Find<Text>("Clue").text);
 
         Place("RED", Column(0, 0, 2));
@@ -104,14 +69,14 @@ public class BoardTests {
 
     [Fact]
     public void FindTheAnswer_BlankTileClearsCellsAndGivesLettersBack() {
-        Play(4);
+        App.Play(4);
         Place("RE", Column(0, 0, 1));
         Assert.Null(Tray("R"));
 
         // The blank stays selected: one pick clears several cells.
         App.Click(Tray(" ").GetComponent<Button>());
-        App.Tap(At((0, 0)));
-        App.Tap(At((1, 0)));
+        App.Tap(App.At((0, 0)));
+        App.Tap(App.At((1, 0)));
         Assert.Equal(" ", Tile(0, 0).Text);
         Assert.Equal(" ", Tile(1, 0).Text);
         Assert.NotNull(Tray("R"));
@@ -124,9 +89,9 @@ public class BoardTests {
 
     [Fact]
     public void CrossWord_PlacedLettersFinishWordsThatLockAndCount() {
-        Play(3);
+        App.Play(3);
         var clues = App.Find<Text>("Clues");
-        App.Tap(At((4, 4)));
+        App.Tap(App.At((4, 4)));
         Assert.Contains("It shines in the day sky", clues.text);
         Assert.DoesNotContain("bird", clues.text);
 
@@ -150,7 +115,7 @@ public class BoardTests {
 
     [Fact]
     public void CrossWord_UndoClearsOnlyUnfinishedLetters() {
-        Play(3);
+        App.Play(3);
         Place("CAT", Row(0, 0, 2));
         Place("EX", Column(2, 1, 2));
         Assert.Equal("X", Tile(2, 2).Text);
@@ -170,17 +135,17 @@ public class BoardTests {
 
     [Fact]
     public void WordFinder_TapsAndDragFindWords() {
-        Play(1);
+        App.Play(1);
         var list = App.Find<Text>("ValidWords");
         foreach (var cell in Row(0, 0, 2)) {
-            App.Tap(At(cell));
+            App.Tap(App.At(cell));
         }
         Assert.Equal("1", Score);
         Assert.True(Starred());
         Assert.Contains("<color=#875A00AA>CAT</color>", list.text);
         Assert.True(Line("CAT"));
 
-        Swipe((3, 0), (3, 1), (3, 2));
+        App.Swipe((3, 0), (3, 1), (3, 2));
         Assert.Equal("2", Score);
         Assert.Contains("<color=#875A00AA>HEN</color>", list.text);
         Assert.True(Line("HEN"));
@@ -189,24 +154,24 @@ public class BoardTests {
 
     [Fact]
     public void WordFinder_WrongOrCrookedLinesClear() {
-        Play(1);
+        App.Play(1);
         AudioSource.OneShots.Clear();
-        Swipe((2, 0), (2, 1), (2, 2));
+        App.Swipe((2, 0), (2, 1), (2, 2));
         Assert.Equal("WrongAction", AudioSource.OneShots.Last().name);
-        Swipe((0, 0), (1, 2));
+        App.Swipe((0, 0), (1, 2));
         Assert.Equal("0", Score);
         Assert.False(Line("WEB"));
         Assert.Equal(0, GameObject.Find("Lines").transform.Find("TempLine").GetComponent<UILineRenderer>().numPositions);
         // A drag that took no word leaves the grid ready: the same cells still make a word.
-        Swipe((1, 0), (1, 1), (1, 2));
+        App.Swipe((1, 0), (1, 1), (1, 2));
         Assert.Equal("1", Score);
     }
 
     [Fact]
     public void WordFinder_DiagonalWordByDrag() {
-        Play(5);
+        App.Play(5);
         try {
-            Swipe((1, 0), (2, 1), (3, 2));
+            App.Swipe((1, 0), (2, 1), (3, 2));
             Assert.Equal("1", Score);
             Assert.True(Line("RED"));
         } finally {
@@ -222,15 +187,15 @@ public class BoardTests {
 
     [Fact]
     public void WordMaker_SwipesMakeLevelWords() {
-        Play(2);
+        App.Play(2);
         Assert.True(Maker.wordListText.gameObject.activeSelf);
-        Swipe(Row(0, 0, 3));
+        App.Swipe(Row(0, 0, 3));
         Assert.Equal("1", Score);
         Assert.True(Starred());
         Assert.Contains("<color=#875A00AA>STAR</color>", Maker.wordListText.text);
 
         // A swipe may turn: S down to E, then right along A and T.
-        Swipe((0, 0), (1, 0), (1, 1), (1, 2));
+        App.Swipe((0, 0), (1, 0), (1, 1), (1, 2));
         Assert.Equal("2", Score);
         Assert.Contains("<color=#875A00AA>SEAT</color>", Maker.wordListText.text);
     }
@@ -243,20 +208,20 @@ public class BoardTests {
     public void WordMaker_ExtraWordsPayOnceAndNonWordsSoundWrong() {
         App.Boot();
         PlayerPrefs.DeleteKey("ExtraWord_level_1_2");
-        Play(2);
+        App.Play(2);
         int money = ProfileManager.Instance.Money;
 
-        Swipe(Row(3, 0, 2));
+        App.Swipe(Row(3, 0, 2));
         App.Until(() => ProfileManager.Instance.Money == money + 2);
         Assert.Contains("DOG", PlayerPrefsX.GetStringArray("ExtraWord_level_1_2"));
         Assert.Equal("0", Score);
 
-        Swipe(Row(3, 0, 2));
+        App.Swipe(Row(3, 0, 2));
         App.Until(() => Shown("+0"));
         Assert.Equal(money + 2, ProfileManager.Instance.Money);
 
         AudioSource.OneShots.Clear();
-        Swipe(Row(3, 1, 3));
+        App.Swipe(Row(3, 1, 3));
         App.Until(() => AudioSource.OneShots.Count > 0 && AudioSource.OneShots.Last().name == "WrongAction");
         Assert.Equal(money + 2, ProfileManager.Instance.Money);
     }
@@ -264,9 +229,9 @@ public class BoardTests {
     [Fact]
     public void WordMaker_ProLevelHidesWordList() {
         // The only pro level is WordMaker's level 6 (WordFinder hides its list by the same rule).
-        Play(6);
+        App.Play(6);
         Assert.False(Maker.wordListText.gameObject.activeSelf);
-        Swipe(Row(0, 0, 3));
+        App.Swipe(Row(0, 0, 3));
         Assert.Equal("1", Score);
         Assert.False(Maker.wordListText.gameObject.activeSelf);
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Gamelogic.Grids;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -51,36 +50,9 @@ public class LevelTests : IDisposable {
     // ---- helpers
 
     static string Scene => SceneManager.GetActiveScene().name;
-    static bool HasPopup(string title) => App.Popups().Any(p => p.title != null && p.title.text == title);
 
-    /// <summary>Starts level n of map 1 from its targets popup, as Retry/Next do; skips its tutorial.</summary>
-    static void Play(int level, bool skipTutorial = true) {
-        if (Scene == "Map") {
-            App.Load("Menu");
-        }
-        var old = GameObject.Find("Grid");
-        EngineHost.Run(() => LevelManager.Instance.LoadLevel(1, level));
-        App.Until(() => GameObject.Find("Grid") != null && !ReferenceEquals(GameObject.Find("Grid"), old) && HasPopup("Level " + level));
-        App.Click(App.Popup("Level " + level).ok);
-        App.Frames(2);
-        var tutorial = UnityEngine.Object.FindObjectOfType<Tutorial>();
-        if (skipTutorial && tutorial != null) {
-            App.Click(tutorial.skip);
-        }
-    }
-
-    static Transform Cell(int x, int y) => GameObject.Find("Grid").transform.Find(new RectPoint(x, y).ToString());
-    static Vector3 At((int x, int y) c) => Cell(c.x, c.y).position;
-
-    /// <summary>A swipe through the cells, starting with a move inside the first cell.</summary>
-    static void Swipe(params (int x, int y)[] cells) {
-        var points = cells.Select(At).ToList();
-        points.Insert(1, points[0] + new Vector3(8, 8, 0));
-        App.Drag(points.ToArray());
-    }
-
-    static LetterButtonTile Tile(int x, int y) => Cell(x, y).GetComponent<LetterButtonTile>();
-    static Color TextColor(int x, int y) => Cell(x, y).GetComponent<LetterTextTile>().Color;
+    static LetterButtonTile Tile(int x, int y) => App.Cell(x, y).GetComponent<LetterButtonTile>();
+    static Color TextColor(int x, int y) => App.Cell(x, y).GetComponent<LetterTextTile>().Color;
     static string Score => App.Find<Text>("ScoreText").text;
     static int Money => ProfileManager.Instance.Money;
 
@@ -107,10 +79,10 @@ public class LevelTests : IDisposable {
         var menu = UnityEngine.Object.FindObjectOfType<MenuViewController>();
         App.Click("Settings");
         App.Click("SettingsPanel/SaveToCloud");
-        Assert.True(HasPopup("Hold On!!!"));
+        Assert.True(App.HasPopup("Hold On!!!"));
 
         App.Back();
-        Assert.False(HasPopup("Hold On!!!"));
+        Assert.False(App.HasPopup("Hold On!!!"));
         Assert.True(menu.settingsPanel.activeSelf);
         Assert.False(PlayGamesHelper.Authenticated);
         App.Back();
@@ -127,12 +99,12 @@ public class LevelTests : IDisposable {
     // it, leaving stops the timer for good and returns to the Map.
     [Fact]
     public void BackKeyOnABoardAsksBeforeLeaving() {
-        Play(5);
+        App.Play(5);
         EngineHost.FrameStep = 1f;
         App.Until(() => LevelManager.Instance.Seconds < 60, 20);
 
         App.Back();
-        Assert.True(HasPopup("Leave the level?"));
+        Assert.True(App.HasPopup("Leave the level?"));
         Assert.True(LevelManager.Instance.GamePaused);
         App.Frames(1);
         int seconds = LevelManager.Instance.Seconds;
@@ -166,7 +138,7 @@ public class LevelTests : IDisposable {
     // word is taken), then the shop is offered: Cancel resumes play, OK opens the shop.
     [Fact]
     public void HintUsesAnOwnedHintThenBananasThenOffersTheShop() {
-        Play(1);
+        App.Play(1);
         var finder = UnityEngine.Object.FindObjectOfType<WordFinder>();
         EngineHost.Run(() => {
             ProfileManager.Instance.Money = 100;
@@ -204,7 +176,7 @@ public class LevelTests : IDisposable {
     [Fact]
     public void TrayGameHintsPlaceOneLockedLetter() {
         EngineHost.Run(() => ProfileManager.Instance.AddHint(5, 0));
-        Play(4);
+        App.Play(4);
         App.Click("Hint");
         App.Click("Hint");
         Assert.Equal("R", Tile(0, 0).Text);
@@ -212,8 +184,8 @@ public class LevelTests : IDisposable {
         Assert.True(Tile(0, 0).Used && Tile(1, 0).Used);
         Assert.DoesNotContain(GameObject.Find("LetterPanel").GetComponentsInChildren<LetterButtonTile>(), t => t.Text == "R" && !t.Used);
 
-        Play(3);
-        App.Tap(At((4, 4)));
+        App.Play(3);
+        App.Tap(App.At((4, 4)));
         App.Click("Hint");
         Assert.Equal("S", Tile(2, 4).Text);
         Assert.True(Tile(2, 4).Used);
@@ -229,7 +201,7 @@ public class LevelTests : IDisposable {
     [Fact]
     public void ProLevelHintNamesTheWordFirst() {
         EngineHost.Run(() => ProfileManager.Instance.AddHint(3, 0));
-        Play(6);
+        App.Play(6);
         var maker = UnityEngine.Object.FindObjectOfType<WordMaker>();
         Assert.False(maker.wordListText.gameObject.activeSelf);
 
@@ -260,9 +232,9 @@ public class LevelTests : IDisposable {
     [Fact]
     public void FinishingWithoutHintsGivesThreeStarsAndSaves() {
         EngineHost.Run(() => ProfileManager.Instance.Score = 10);
-        Play(1);
+        App.Play(1);
         foreach (var cell in Level1Words.SelectMany(w => w)) {
-            App.Tap(At(cell));
+            App.Tap(App.At(cell));
         }
 
         var popup = GameOverPopup("AllStarGameOverPopup");
@@ -282,7 +254,7 @@ public class LevelTests : IDisposable {
         Assert.False(PlayGamesHelper.AskForLogin);
 
         App.Click(PopupButton(popup, "Next"));
-        App.Until(() => Scene == "WordMaker" && HasPopup("Level 2"), 100);
+        App.Until(() => Scene == "WordMaker" && App.HasPopup("Level 2"), 100);
     }
 
     // More hints than allowed: 2 stars, the hint target not met; the best stars stay and only the
@@ -294,7 +266,7 @@ public class LevelTests : IDisposable {
             GameData.Save(1, 1, 3, 3);
             ProfileManager.Instance.Score = 10;
         });
-        Play(1);
+        App.Play(1);
         EngineHost.Run(() => PlayGamesHelper.AuthenticateUser());
         App.Until(() => PlayGamesHelper.Authenticated, 20);
         EngineHost.Run(() => ProfileManager.Instance.Money = 500);
@@ -313,23 +285,23 @@ public class LevelTests : IDisposable {
         App.Until(() => PlayGamesPlatform.Instance.ReportedScores.Count > 0, 20);
         Assert.Equal(12L, PlayGamesPlatform.Instance.ReportedScores.Last().Value);
         Assert.Equal(new[] { FirstLevel }, PlayGamesPlatform.Instance.AchievementProgress.Keys.ToArray());
-        Assert.False(HasPopup("Awesome !!!"));
+        Assert.False(App.HasPopup("Awesome !!!"));
 
         var grid = GameObject.Find("Grid");
         App.Click(PopupButton(popup, "Retry"));
-        App.Until(() => grid == null && HasPopup("Level 1"), 100);
+        App.Until(() => grid == null && App.HasPopup("Level 1"), 100);
         Assert.Equal("WordFinder", Scene);
     }
 
     // Back from level 6's end asks to share: OK shares by the intent and goes to the Map.
     [Fact]
     public void BackFromLevelSixAsksToShare() {
-        Play(6);
-        Swipe((0, 0), (0, 1), (0, 2), (0, 3)); // PLAY
-        Swipe((1, 0), (1, 1), (1, 2), (1, 3)); // EATS
-        Swipe((2, 0), (2, 1), (2, 2), (2, 3)); // NOTE
-        Swipe((3, 0), (3, 1), (3, 2), (3, 3)); // SHOP
-        Swipe((3, 1), (3, 2), (3, 3), (2, 3)); // HOPE
+        App.Play(6);
+        App.Swipe((0, 0), (0, 1), (0, 2), (0, 3)); // PLAY
+        App.Swipe((1, 0), (1, 1), (1, 2), (1, 3)); // EATS
+        App.Swipe((2, 0), (2, 1), (2, 2), (2, 3)); // NOTE
+        App.Swipe((3, 0), (3, 1), (3, 2), (3, 3)); // SHOP
+        App.Swipe((3, 1), (3, 2), (3, 3), (2, 3)); // HOPE
         var popup = GameOverPopup("AllStarGameOverPopup");
         int shared = AndroidDevice.StartedActivities.Count;
 
@@ -346,7 +318,7 @@ public class LevelTests : IDisposable {
     // a rating once.
     [Fact]
     public void TimedLevelCountsDownAndTimeOutGivesNoStars() {
-        Play(5);
+        App.Play(5);
         EngineHost.FrameStep = 1f;
         var slider = App.Find<Slider>("ProgressLoader(Clone)");
         var fill = slider.fillRect.GetComponent<Image>();
@@ -409,7 +381,7 @@ public class LevelTests : IDisposable {
     // then it ends and the review button shows; the review shows it again; Skip ends it.
     [Fact]
     public void TutorialStepsThroughItsPointersAndCanBeReviewed() {
-        Play(1, false);
+        App.Play(1, false);
         var review = UnityEngine.Object.FindObjectOfType<WordFinder>().reviewTutorial;
         var tutorial = ShownTutorial();
         var hint = App.Find<RectTransform>("Hint");
@@ -438,7 +410,7 @@ public class LevelTests : IDisposable {
     [Fact]
     public void EachGamesTutorialLevelHasItsSteps() {
         foreach (var (level, count) in new[] { (2, 2), (3, 3), (4, 1), (5, 1) }) {
-            Play(level, false);
+            App.Play(level, false);
             var tutorial = ShownTutorial();
             if (level == 5) {
                 var bar = App.Find<RectTransform>("ProgressLoader(Clone)");

@@ -47,7 +47,6 @@ public class ServicesTests : IDisposable {
 
     static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
     static int Money => ProfileManager.Instance.Money;
-    static bool Shown(string title) => App.Popups().Any(p => p.title != null && p.title.text == title);
     static bool LoaderShown => GameObject.Find("SimpleLoader(Clone)") != null;
 
     /// <summary>Opens the settings panel unless it is open, and clicks its buttons in turn.</summary>
@@ -84,7 +83,7 @@ public class ServicesTests : IDisposable {
 
     /// <summary>Waits for the "Great!!!" popup, checks its text and closes it.</summary>
     static void Great(string body) {
-        App.Until(() => Shown("Great!!!"));
+        App.Until(() => App.HasPopup("Great!!!"));
         Assert.Equal(body, App.Popup("Great!!!").body.text);
         App.Click(App.Popup("Great!!!").ok);
     }
@@ -108,7 +107,7 @@ public class ServicesTests : IDisposable {
         Settings("LoadFromCloud");
         App.Click(App.Popup("Hold On!!!").cancel);
         App.Frames(3);
-        Assert.False(PlayGamesHelper.Authenticated || Shown("Great!!!"));
+        Assert.False(PlayGamesHelper.Authenticated || App.HasPopup("Great!!!"));
         Settings("LoadFromCloud");
         App.Click(App.Popup("Hold On!!!").ok);
         Great("Restored from cloud successfully...");
@@ -302,7 +301,7 @@ public class ServicesTests : IDisposable {
         EngineHost.Run(() => PlayGamesHelper.AuthenticateUser());
         App.Until(() => PlayGamesHelper.Authenticated && Uploaded(me.Id)?.totalScore == 10);
         EngineHost.Run(() => LevelManager.Instance.LoadLevel(1, 6));
-        App.Until(() => Shown("Level 6"));
+        App.Until(() => App.HasPopup("Level 6"));
         App.Click(App.Popup("Level 6").ok);
         App.Until(() => GameObject.Find("Grid") != null);
         // The board reports the level's five words found.
@@ -441,7 +440,7 @@ public class ServicesTests : IDisposable {
         Assert.Equal(2, AndroidDevice.ShownNotifications.Count);
         Assert.Equal("com.google.firebase.MessagingUnityPlayerActivity", AndroidDevice.ShownNotifications[0][0]);
         Assert.Contains("money|100", AndroidDevice.ShownNotifications[0][1]);
-        Assert.False(Shown("Awesome!!"));
+        Assert.False(App.HasPopup("Awesome!!"));
         App.Load("Map");
         Assert.Equal("You have got free coins...", App.Popup("Awesome!!").body.text);
         App.Click(App.Popup("Awesome!!").cancel);
@@ -449,7 +448,7 @@ public class ServicesTests : IDisposable {
         App.Click(App.Popup("Awesome!!").ok);
         Assert.Equal(110, Money);
         App.Load("Menu");
-        Assert.False(Shown("Awesome!!"));
+        Assert.False(App.HasPopup("Awesome!!"));
     }
 
     // Job 23: pausing schedules comeback reminders for 1, 2 and 3 days; resuming cancels them.

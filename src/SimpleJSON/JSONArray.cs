@@ -12,22 +12,11 @@ namespace SimpleJSON
         private readonly List<JSONNode> items = new List<JSONNode>();
 
         /// <summary>
-        /// An index out of range reads as a missing node; setting it appends.
+        /// An index out of range reads as a missing node.
         /// </summary>
         public override JSONNode this[int aIndex]
         {
             get { return aIndex >= 0 && aIndex < items.Count ? items[aIndex] : new JSONLazyCreator(null, null); }
-            set
-            {
-                if (aIndex >= 0 && aIndex < items.Count)
-                {
-                    items[aIndex] = value ?? new JSONNull();
-                }
-                else
-                {
-                    Add(value);
-                }
-            }
         }
 
         public override int Count { get { return items.Count; } }

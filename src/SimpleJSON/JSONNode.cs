@@ -18,7 +18,7 @@ namespace SimpleJSON
     {
         public virtual JSONNode this[string aKey] { get { return null; } set { } }
 
-        public virtual JSONNode this[int aIndex] { get { return null; } set { } }
+        public virtual JSONNode this[int aIndex] { get { return null; } }
 
         public virtual string Value { get { return string.Empty; } set { } }
 

@@ -1,6 +1,5 @@
 #region using
 
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -33,7 +32,7 @@ namespace SimpleJSON
 
         public override void Add(string aKey, JSONNode aItem)
         {
-            this[aKey ?? Guid.NewGuid().ToString()] = aItem;
+            this[aKey] = aItem;
         }
 
         public override string ToString()

@@ -86,12 +86,6 @@ namespace SimpleJSON
         public override JSONNode this[string aKey]
         {
             get { return new JSONLazyCreator(this, aKey); }
-            set
-            {
-                JSONObject obj = new JSONObject();
-                obj[aKey] = value;
-                Set(obj);
-            }
         }
 
         public override string Value { get { return string.Empty; } set { Set(new JSONString(value)); } }

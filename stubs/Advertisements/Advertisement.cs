@@ -1,7 +1,5 @@
 // Stands in for Unity Ads (UnityEngine.Advertisements): a plain ad service that initialises, has an ad ready and shows it with a result.
 using System;
-using System.Threading;
-using System.Threading.Tasks;
 
 namespace UnityEngine.Advertisements {
     public enum ShowResult { Failed, Skipped, Finished }
@@ -31,7 +29,7 @@ namespace UnityEngine.Advertisements {
             ShowResult result = IsReady(placementId) ? NextResult : ShowResult.Failed;
             if (options == null || options.resultCallback == null) return;
             Action<ShowResult> callback = options.resultCallback;
-            Task.Factory.StartNew(() => callback(result), CancellationToken.None, TaskCreationOptions.None, EngineHost.MainScheduler);
+            EngineHost.Post(() => callback(result));
         }
     }
 }

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 
 namespace Facebook.Unity {
@@ -88,13 +86,9 @@ namespace Facebook.Unity {
 
         private static FacebookAccount account; // the signed-in account
 
-        internal static void Post(Action action) {
-            Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, EngineHost.MainScheduler);
-        }
-
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null) {
             IsInitialized = true;
-            if (onInitComplete != null) Post(() => onInitComplete());
+            if (onInitComplete != null) EngineHost.Post(() => onInitComplete());
         }
 
         public static void ActivateApp() {
@@ -103,7 +97,7 @@ namespace Facebook.Unity {
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null) {
             FacebookAccount asked = FacebookAccount.Current;
-            Post(() => {
+            EngineHost.Post(() => {
                 Result result;
                 if (asked != null && asked.AcceptsLogin) {
                     account = asked;
@@ -127,7 +121,7 @@ namespace Facebook.Unity {
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null) {
             Result result = Graph(query, method);
-            if (callback != null) Post(() => callback(result));
+            if (callback != null) EngineHost.Post(() => callback(result));
         }
 
         private static Result Graph(string query, HttpMethod method) {
@@ -195,14 +189,14 @@ namespace Facebook.Unity {
                 List<string> recipients = to != null ? new List<string>(to) : account.Friends.ConvertAll(f => f.Id);
                 result = new Result { RawResult = "{\"request\":" + Json.Str(AppRequests.Count.ToString()) + ",\"to\":" + Json.Str(string.Join(",", recipients.ToArray())) + "}" };
             }
-            if (callback != null) Post(() => callback(result));
+            if (callback != null) EngineHost.Post(() => callback(result));
         }
 
         public static class Mobile {
             public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null) {
                 AppInvites.Add(appLinkUrl);
                 Result result = new Result { RawResult = "{\"didComplete\":true}" };
-                if (callback != null) Post(() => callback(result));
+                if (callback != null) EngineHost.Post(() => callback(result));
             }
         }
     }

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using UnityEngine;
 
 namespace Firebase.Database {
     public class DatabaseError {
@@ -157,7 +158,7 @@ namespace Firebase.Database {
                     }
                 }
             }
-            raise.ForEach(MainLoop.Post);
+            raise.ForEach(EngineHost.Post);
         }
 
         // Call under the lock: the snapshot is taken now, the handler runs at the next frame.
@@ -174,7 +175,7 @@ namespace Firebase.Database {
                 foreach (string key in ChildKeys(Find(path)))
                     raise.Add(ChildAddedCall(path, handler, key));
             }
-            raise.ForEach(MainLoop.Post);
+            raise.ForEach(EngineHost.Post);
         }
 
         internal void RemoveChildAdded(string path, EventHandler<ChildChangedEventArgs> handler) {

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
+using UnityEngine;
 
 namespace Firebase.DynamicLinks {
     public class ReceivedDynamicLink {
@@ -67,7 +68,7 @@ namespace Firebase.DynamicLinks {
 
         private static EventHandler<EventArgs> received;
         private static readonly List<Uri> pending = new List<Uri>();
-        private static readonly Random random = new Random();
+        private static readonly System.Random random = new System.Random();
 
         // Links that arrived before anyone listened are handed to the first handler, as the SDK does at launch.
         public static event EventHandler<EventArgs> DynamicLinkReceived {
@@ -93,7 +94,7 @@ namespace Firebase.DynamicLinks {
         }
 
         private static void Raise(Uri url) {
-            MainLoop.Post(() => {
+            EngineHost.Post(() => {
                 EventHandler<EventArgs> handlers = received;
                 if (handlers != null) handlers(null, new ReceivedDynamicLinkEventArgs { ReceivedDynamicLink = new ReceivedDynamicLink { Url = url } });
             });

@@ -1,9 +1,7 @@
 // Stands in for Firebase App, Firebase.Unity.Editor and Firebase Analytics (Firebase Unity SDK).
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using System.Threading.Tasks;
-using UnityEngine;
 
 namespace Firebase {
     public enum DependencyStatus { Available, UnavailableMissing, UnavailableUpdating, UnavailableOther }
@@ -19,13 +17,6 @@ namespace Firebase {
 
         public static Task FixDependenciesAsync() {
             return Task.FromResult(0);
-        }
-    }
-
-    // The SDK raises its callbacks on Unity's main thread: they run at the next frame.
-    internal static class MainLoop {
-        public static void Post(Action action) {
-            Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, EngineHost.MainScheduler);
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stands in for Firebase Cloud Messaging: a generated registration token and messages handed to Deliver.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Firebase.Messaging {
     public class TokenReceivedEventArgs : EventArgs {
@@ -43,7 +44,7 @@ namespace Firebase.Messaging {
                 tokenReceived += value;
                 if (TokenAvailable) {
                     TokenReceivedEventArgs args = new TokenReceivedEventArgs(Token);
-                    MainLoop.Post(() => value(null, args));
+                    EngineHost.Post(() => value(null, args));
                 }
             }
             remove { tokenReceived -= value; }
@@ -53,7 +54,7 @@ namespace Firebase.Messaging {
 
         // Stand-in: a push message arrives; handlers run at the next frame.
         public static void Deliver(FirebaseMessage message) {
-            MainLoop.Post(() => {
+            EngineHost.Post(() => {
                 EventHandler<MessageReceivedEventArgs> handlers = MessageReceived;
                 if (handlers != null) handlers(null, new MessageReceivedEventArgs(message));
             });

@@ -1,8 +1,6 @@
 // Stands in for Google Play Games plugin for Unity: sign-in with one local player (PlayGamesAccount.Current), scores and achievements kept.
 using System;
 using System.Collections.Generic;
-using System.Threading;
-using System.Threading.Tasks;
 using GooglePlayGames.BasicApi;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -56,7 +54,7 @@ namespace GooglePlayGames {
         // Answers at the next frame, as the sign-in flow does.
         public void Authenticate(Action<bool> callback) {
             PlayGamesAccount asked = PlayGamesAccount.Current;
-            PlayGamesPlatform.Post(() => {
+            EngineHost.Post(() => {
                 if (account == null && asked != null && asked.AcceptsSignIn) {
                     account = asked;
                     idToken = Guid.NewGuid().ToString("N");
@@ -79,10 +77,6 @@ namespace GooglePlayGames {
 
         internal PlayGamesClientConfiguration config = new PlayGamesClientConfiguration.Builder().Build();
         private readonly PlayGamesLocalUser user = new PlayGamesLocalUser();
-
-        internal static void Post(Action action) {
-            Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, EngineHost.MainScheduler);
-        }
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration) {
             Instance.config = configuration;
@@ -108,7 +102,7 @@ namespace GooglePlayGames {
         private void Report(Action<bool> callback, Action keep) {
             bool ok = user.authenticated;
             if (ok) keep();
-            if (callback != null) Post(() => callback(ok));
+            if (callback != null) EngineHost.Post(() => callback(ok));
         }
 
         public void ReportScore(long score, string board, Action<bool> callback) {

@@ -5,8 +5,6 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -85,10 +83,10 @@ namespace UnityEngine.Purchasing {
             approveNext = false;
             var product = new Product(new ProductDefinition(productId, buttonType));
             // The store answers at the next frame.
-            Task.Factory.StartNew(() => {
+            EngineHost.Post(() => {
                 if (paid) onPurchaseComplete.Invoke(product);
                 else onPurchaseFailed.Invoke(product, PurchaseFailureReason.PaymentDeclined);
-            }, CancellationToken.None, TaskCreationOptions.None, EngineHost.MainScheduler);
+            });
         }
     }
 }

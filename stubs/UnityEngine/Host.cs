@@ -64,6 +64,11 @@ namespace UnityEngine {
         // Simulated seconds per frame.
         public static float FrameStep { get; set; } = 0.05f;
         public static TaskScheduler MainScheduler { get { return scheduler; } }
+
+        /// <summary>Runs action on the main loop at the next frame, as SDKs raise their callbacks.</summary>
+        public static void Post(Action action) {
+            Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, scheduler);
+        }
         // Exceptions that game code threw inside frames (logged, not rethrown, as Unity does).
         public static List<Exception> Exceptions { get; } = new List<Exception>();
 
