@@ -214,11 +214,11 @@ public class CrossWord : CustomGridMaker<LetterButtonTile>, ILetterTileButtonLis
             }
 
             string combinedClues = String.Join(" ", tempClues);
-            // Insertion stores alpha in upper case while the lookup uses it as written, so only
-            // keys already upper case, such as "A" or "D", reach this branch.
-            if (clueStrings[numeric].ContainsKey(alpha))
+            // Keys are stored in upper case, so "1a" and "1A" share one entry; a second clue for the
+            // same key is appended on a new line.
+            if (clueStrings[numeric].ContainsKey(alpha.ToUpper()))
             {
-                clueStrings[numeric][alpha] = "\n" + combinedClues;
+                clueStrings[numeric][alpha.ToUpper()] += "\n" + combinedClues;
             } else
             {
                 clueStrings[numeric].Add(alpha.ToUpper(), combinedClues);
@@ -242,13 +242,14 @@ public class CrossWord : CustomGridMaker<LetterButtonTile>, ILetterTileButtonLis
             }
         }
 
+        wordsCompleted.Clear();
         foreach (var pair in LevelManager.Instance.CluePositions)
         {
             RectPoint position = new RectPoint(pair.Value.x, pair.Value.y);
             this.Grid[position].NumberText = pair.Key;
             
             // wordsCompleted is borrowed here so each word is attached to only one numbered start
-            // position; it is emptied once the loop ends.
+            // position; it is emptied before the loop and once it ends.
             foreach(string word in LevelManager.Instance.Words)
             {
                 if (wordsCompleted.Contains(word))
@@ -285,6 +286,7 @@ public class CrossWord : CustomGridMaker<LetterButtonTile>, ILetterTileButtonLis
         currentMoves = new List<RectPoint>();
         addedLettersList = new List<RectPoint>();
         previousSelectedTile = null;
+        currentSelectedLetter = String.Empty;
 
         i = 0;
         // Letter tiles get the sorted letters in child order, so their count must equal
@@ -299,13 +301,13 @@ public class CrossWord : CustomGridMaker<LetterButtonTile>, ILetterTileButtonLis
     {
         scoreText.text = wordCount.ToString();
         LevelManager.Instance.UpdateScore(wordCount);
-        // The two score icons swap only when the count reaches exactly 1, so the first word
-        // changes them once.
+        // The two score icons swap when the count reaches exactly 1, and stay swapped when a
+        // first word is found again after a reset.
         if (wordCount == 1)
         {
             var images = scoreText.transform.GetComponentsInChildren<Image>();
-            images[0].enabled = !images[0].enabled;
-            images[1].enabled = !images[1].enabled;
+            images[0].enabled = false;
+            images[1].enabled = true;
         }
     }
 
@@ -374,7 +376,11 @@ public class CrossWord : CustomGridMaker<LetterButtonTile>, ILetterTileButtonLis
         {
             foreach (var move in currentMoves)
             {
-                MakeGridCellUnused(move);
+                // Cells locked by a finished word or a hint keep their letter.
+                if (Grid[move].Used == false)
+                {
+                    MakeGridCellUnused(move);
+                }
             }
         }
 

@@ -127,6 +127,18 @@ public class BoardTests {
         Assert.Equal("1", Score);
     }
 
+    // A reset after play: finished words get their clues again, and the picked letter is dropped.
+    [Fact]
+    public void CrossWord_ResetAfterPlayStartsAfresh() {
+        App.Play(3);
+        Place("CAT", Row(0, 0, 2));
+        App.Click(Tray("S").GetComponent<Button>());
+        EngineHost.Run(() => UnityEngine.Object.FindObjectOfType<CrossWord>().Reset());
+        App.Tap(App.At((0, 1)));
+        Assert.Equal(string.Empty, Tile(0, 1).Text);
+        Assert.Contains("Pet that purrs", App.Find<Text>("Clues").text);
+    }
+
     // ---- Job 11: WordFinder (level 1: CAT, COW, OWL, HEN, PIG in a 4x4 grid)
 
     static bool Line(string word) {
