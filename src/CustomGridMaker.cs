@@ -248,12 +248,12 @@ public abstract class CustomGridMaker<TCell> : MonoBehaviour where TCell : TileC
         
         for (int r = 0; r < rowList.Length; r++)
         {
-            // The horizontal flag gates the steps whose Y change is zero, so it covers movement
-            // along X. X is the row axis here because the map is flipped, so these steps appear
+            // The horizontal flag gates the steps whose X change is zero, so it covers movement
+            // along Y. X is the row axis here because the map is flipped, so steps along Y appear
             // side by side on screen.
-            if(!horizontal && colList[r] == 0)
+            if(!horizontal && rowList[r] == 0)
                 continue;
-            if(!vertical && rowList[r] == 0)
+            if(!vertical && colList[r] == 0)
                 continue;
 
             // Diagonal steps are the ones where both X and Y change by exactly one.
@@ -438,7 +438,7 @@ public abstract class CustomGridMaker<TCell> : MonoBehaviour where TCell : TileC
                 alignedMap = windowedMap.AlignTopCenter(grid);
                 break;
             case MapAlignment.TopRight:
-                alignedMap = windowedMap.AlignRight(grid);
+                alignedMap = windowedMap.AlignTopRight(grid);
                 break;
             case MapAlignment.MiddleLeft:
                 alignedMap = windowedMap.AlignMiddleLeft(grid);

@@ -180,11 +180,12 @@ public class FindTheAnswer : CustomGridMaker<LetterButtonTile>, ILetterTileButto
         previousSelectedTile = null;
 
         int i = 0;
-        // Tray tiles are relabelled in the sorted order of letters, so each letter's count starts
-        // at how many times it occurs across all words. The dictionary is not cleared, so calling
-        // Reset again adds to the counts left from before.
-        foreach (var tile in letterPanel.GetComponentsInChildren<LetterButtonTile>()) {
+        // Tray tiles, hidden ones included, are relabelled in the sorted order of letters, so each
+        // letter's count starts at how many times it occurs across all words.
+        letterRepeatCount.Clear();
+        foreach (var tile in letterPanel.GetComponentsInChildren<LetterButtonTile>(true)) {
             tile.Used = false;
+            tile.Visible = true;
             tile.Text = letters[i++].ToString();
 
             if (tile.Text == " ") {
@@ -206,12 +207,12 @@ public class FindTheAnswer : CustomGridMaker<LetterButtonTile>, ILetterTileButto
     {
         scoreText.text = wordCount.ToString();
         LevelManager.Instance.UpdateScore(wordCount);
-        // The two score images swap only as the count reaches exactly one, so a Reset back to zero
-        // does not swap them again.
-        if (wordCount == 1) {
+        // The two score images swap as the count reaches one, and a Reset back to zero swaps them
+        // back.
+        if (wordCount <= 1) {
             Image[] images = scoreText.transform.GetComponentsInChildren<Image>();
-            images[0].enabled = !images[0].enabled;
-            images[1].enabled = !images[1].enabled;
+            images[0].enabled = wordCount == 0;
+            images[1].enabled = wordCount == 1;
         }
     }
 
@@ -311,9 +312,10 @@ public class FindTheAnswer : CustomGridMaker<LetterButtonTile>, ILetterTileButto
             }
         }
 
-        // On a mismatch or repeat the cells are cleared, but the tray counts are not given back.
+        // On a mismatch or repeat the cells are cleared and their letters go back to the tray.
         if (!correctAnswer) {
             foreach (var move in currentMoves) {
+                AddLetter(move, " ");
                 MakeGridCellUnused(move);
             }
         }

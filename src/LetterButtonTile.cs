@@ -188,8 +188,8 @@ public class LetterButtonTile : TileCell
         }
 
         Used = true;
-        // Only the first listener found is notified.
-        foreach (var listener in Listeners.Take(1))
+        // Every listener found is notified.
+        foreach (var listener in Listeners)
         {
             listener.OnClick(this);
         }

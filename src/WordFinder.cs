@@ -179,7 +179,10 @@ public partial class WordFinder : CustomGridMaker<LetterTextTile> {
             // equals the plain word.
             validWordsList[validWordsList.IndexOf(word)] = $"<color=#875A00AA>{word}</color>";
         }
-        validWordsText.text = string.Join(", ", validWordsList.ToArray());
+        // On pro levels the list text only ever shows a hinted word.
+        if (!LevelManager.Instance.ProLevel) {
+            validWordsText.text = string.Join(", ", validWordsList.ToArray());
+        }
     }
 
     /// <summary>
@@ -189,10 +192,10 @@ public partial class WordFinder : CustomGridMaker<LetterTextTile> {
     {
         scoreText.text = wordCount.ToString();
         LevelManager.Instance.UpdateScore(wordCount);
-        if (wordCount == 1) {
+        if (wordCount <= 1) {
             Image[] images = scoreText.transform.GetComponentsInChildren<Image>();
-            images[0].enabled = !images[0].enabled;
-            images[1].enabled = !images[1].enabled;
+            images[0].enabled = wordCount == 0;
+            images[1].enabled = wordCount == 1;
         }
     }
 

@@ -366,7 +366,10 @@ public class WordMaker : CustomGridMaker<LetterTextTile>
         {
             this.validWordsList[this.validWordsList.IndexOf(word)] = "<color=#875A00AA>" + word + "</color>";
         }
-        this.wordListText.text = string.Join(", ", this.validWordsList.ToArray());
+        if (!Singleton<LevelManager>.Instance.ProLevel)
+        {
+            this.wordListText.text = string.Join(", ", this.validWordsList.ToArray());
+        }
     }
 
     private void UpdateWordCountText()
@@ -374,11 +377,11 @@ public class WordMaker : CustomGridMaker<LetterTextTile>
         scoreText.text = wordCount.ToString();
         Singleton<LevelManager>.Instance.UpdateScore(wordCount);
 
-        if (wordCount == 1)
+        if (wordCount <= 1)
         {
             Image[] starsSprites = scoreText.transform.GetComponentsInChildren<Image>();
-            starsSprites[0].enabled = !starsSprites[0].enabled;
-            starsSprites[1].enabled = !starsSprites[1].enabled;
+            starsSprites[0].enabled = wordCount == 0;
+            starsSprites[1].enabled = wordCount == 1;
         }
     }
 

@@ -85,6 +85,37 @@ public class BoardTests {
         Assert.Equal("1", Score);
     }
 
+    // Reset again: the whole tray comes back, each letter counted once (a hinted R uses up its tile).
+    [Fact]
+    public void FindTheAnswer_ResetGivesTheTrayBack() {
+        App.Play(4);
+        Place("YELLOW", Row(4, 0, 5));
+        EngineHost.Run(() => {
+            Object.FindObjectOfType<FindTheAnswer>().Reset();
+            ProfileManager.Instance.AddHint(1, 0);
+        });
+        App.Click("Hint");
+        Assert.Equal("R", Tile(0, 0).Text);
+        Assert.Null(Tray("R"));
+        Place("YELLOW", Row(4, 0, 5));
+        Assert.Equal("1", Score);
+    }
+
+    class Listener : MonoBehaviour, ILetterTileButtonListener<LetterButtonTile> {
+        public LetterButtonTile clicked;
+        public void OnClick(LetterButtonTile tile) { clicked = tile; }
+    }
+
+    [Fact]
+    public void FindTheAnswer_TrayClickReachesEveryListener() {
+        App.Play(4);
+        Listener other = null;
+        EngineHost.Run(() => other = new GameObject("Listener").AddComponent<Listener>());
+        Place("R", (0, 0));
+        Assert.Equal("R", Tile(0, 0).Text);
+        Assert.Equal("R", other.clicked?.Text);
+    }
+
     // ---- Job 10: CrossWord (level 3: CAT, COW, TEN, WINGS, SUN)
 
     [Fact]

@@ -213,6 +213,7 @@ public class LevelTests : IDisposable {
         Assert.Equal(maker.hintColor, TextColor(0, 0));
         App.Click("Hint");
         Assert.Equal("1", Score);
+        Assert.DoesNotContain("EATS", maker.wordListText.text);
         Assert.Equal(0, ProfileManager.Instance.Hint);
     }
 

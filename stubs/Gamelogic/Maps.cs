@@ -148,6 +148,7 @@ namespace Gamelogic.Grids
 
         public IMap<TPoint> AlignTopLeft(IEnumerable<TPoint> grid) { return Align(grid, 0, 1); }
         public IMap<TPoint> AlignTopCenter(IEnumerable<TPoint> grid) { return Align(grid, 0.5f, 1); }
+        public IMap<TPoint> AlignTopRight(IEnumerable<TPoint> grid) { return Align(grid, 1, 1); }
         // Right side only; the vertical position is kept.
         public IMap<TPoint> AlignRight(IEnumerable<TPoint> grid) { return Align(grid, 1, null); }
         public IMap<TPoint> AlignMiddleLeft(IEnumerable<TPoint> grid) { return Align(grid, 0, 0.5f); }
