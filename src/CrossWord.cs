@@ -301,13 +301,12 @@ public class CrossWord : CustomGridMaker<LetterButtonTile>, ILetterTileButtonLis
     {
         scoreText.text = wordCount.ToString();
         LevelManager.Instance.UpdateScore(wordCount);
-        // The two score icons swap when the count reaches exactly 1, and stay swapped when a
-        // first word is found again after a reset.
-        if (wordCount == 1)
+        // The two score icons swap as the count reaches 1, and a Reset back to 0 swaps them back.
+        if (wordCount <= 1)
         {
             var images = scoreText.transform.GetComponentsInChildren<Image>();
-            images[0].enabled = false;
-            images[1].enabled = true;
+            images[0].enabled = wordCount == 0;
+            images[1].enabled = wordCount == 1;
         }
     }
 
