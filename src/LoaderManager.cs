@@ -42,9 +42,8 @@ public class LoaderManager : Singleton<LoaderManager> {
     }
 
     /// <summary>
-    /// Progress is only added while the bar exists, and each frame adds the current fraction of the
-    /// asset divided by the count. With 4 assets each step adds at most 0.25, but repeated frames
-    /// accumulate, so the bar can pass 1.
+    /// Progress is only set while the bar exists: the assets already loaded plus the current
+    /// fraction, divided by the count. With 4 assets the bar stays below 0.25 during the first.
     /// </summary>
     private IEnumerator ResourceLoadAsync<T>(List<string> assetPaths, UnityAction<List<T>> callback = null) where T: UnityEngine.Object {
         int assetCount = assetPaths.Count;
@@ -54,7 +53,7 @@ public class LoaderManager : Singleton<LoaderManager> {
 
             while (!ao.isDone) {
                 if (progBar != null) {
-                    ProgressBarValue += ao.progress / assetCount;
+                    ProgressBarValue = (assets.Count + ao.progress) / assetCount;
                 }
                 yield return null;
             }
@@ -70,15 +69,14 @@ public class LoaderManager : Singleton<LoaderManager> {
     }
 
     /// <summary>
-    /// Same accumulation as the list version, without the divisor: two frames at progress 0.5
-    /// already reach 1.
+    /// Same as the list version for one asset: the bar shows the asset's own progress.
     /// </summary>
     private IEnumerator ResourceLoadAsync<T>(string path, UnityAction<T> callback = null) where T : UnityEngine.Object {
         ResourceRequest ao = Resources.LoadAsync<T>(path);
 
         while (!ao.isDone) {
             if (progBar != null) {
-                ProgressBarValue += ao.progress;
+                ProgressBarValue = ao.progress;
             }
             yield return null;
         }

@@ -40,7 +40,7 @@ public class ManagerInitializer : MonoBehaviour {
         // ADS INIT
 
         string appId = null;
-#if ANDROID
+#if UNITY_ANDROID
             appId = Constants.androidUnityAdID;
 #endif
 

@@ -22,6 +22,8 @@ public class MoneyBag : MonoBehaviour {
 			oldMoneyText = moneyText.text;
 
 			Singleton<SoundManager>.Instance.PlayMoneySound();
+		} else {
+			moneyIcon.sprite = normalSprite;
 		}
 	}
 

@@ -27,11 +27,8 @@ public class NotificationManager : Singleton<NotificationManager> {
     }
 
     private void Awake() {
-        SceneManager.sceneLoaded += OnSceneLoaded;
-    }
-
-    private void Start() {
         pushNotif = new Stack<string>();
+        SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
     /// <summary>

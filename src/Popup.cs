@@ -213,6 +213,7 @@ public class Popup : MonoBehaviour
             retryButtonComponent.onClick.AddListener(() =>
             {
                 Singleton<SoundManager>.Instance.PlayButtonClickSound();
+                Singleton<BackButtonManager>.Instance.DeregisterForBackButton(popup.gameObject.name);
                 retryButton();
                 popup.Destroy();
             });
@@ -228,6 +229,7 @@ public class Popup : MonoBehaviour
             nextButtonComponent.onClick.AddListener(() =>
             {
                 Singleton<SoundManager>.Instance.PlayButtonClickSound();
+                Singleton<BackButtonManager>.Instance.DeregisterForBackButton(popup.gameObject.name);
                 nextButton();
                 popup.Destroy();
             });
@@ -242,6 +244,7 @@ public class Popup : MonoBehaviour
         UnityAction unityAction = () =>
         {
             Singleton<SoundManager>.Instance.PlayButtonClickSound();
+            Singleton<BackButtonManager>.Instance.DeregisterForBackButton(popup.gameObject.name);
             if (backButton != null)
             {
                 backButton();

@@ -29,6 +29,10 @@ public class ScoreBoard : MonoBehaviour
             AnimationsHelper.ShakeNZoom(scoreIcon.gameObject);
             oldScoreText = scoreText.text;
         }
+        else
+        {
+            scoreIcon.sprite = normalSprite;
+        }
     }
 
     /// <summary>

@@ -18,6 +18,8 @@ public static class App {
     public static BackendServer Backend { get; private set; }
     /// <summary>The tip that the resource loader showed at start.</summary>
     public static string BootTip { get; private set; }
+    /// <summary>The highest value that the resource loader's bar showed at start.</summary>
+    public static float BootProgress { get; private set; }
     /// <summary>The titles of the popups open once the Menu was up.</summary>
     public static string[] BootPopups { get; private set; }
 
@@ -37,6 +39,8 @@ public static class App {
         Until(() => {
             var tip = GameObject.Find("Tip");
             BootTip = BootTip ?? (tip != null ? tip.GetComponent<Text>().text : null);
+            var bar = GameObject.Find("ResourceLoader(Clone)");
+            BootProgress = bar != null ? Math.Max(BootProgress, bar.GetComponentInChildren<Slider>().value) : BootProgress;
             return SceneManager.GetActiveScene().name == "Menu";
         });
         Frames(5);

@@ -287,9 +287,13 @@ public class LevelTests : IDisposable {
         Assert.Equal(new[] { FirstLevel }, PlayGamesPlatform.Instance.AchievementProgress.Keys.ToArray());
         Assert.False(App.HasPopup("Awesome !!!"));
 
+        // Back pressed as the level reloads no longer runs the closed popup's Back.
         var grid = GameObject.Find("Grid");
+        Input.SetKey(KeyCode.Escape, true);
         App.Click(PopupButton(popup, "Retry"));
+        Input.SetKey(KeyCode.Escape, false);
         App.Until(() => grid == null && App.HasPopup("Level 1"), 100);
+        App.Frames(5);
         Assert.Equal("WordFinder", Scene);
     }
 

@@ -17,6 +17,8 @@ public class StartTests {
         Assert.False(string.IsNullOrEmpty(App.BootTip));
         Assert.True(App.Backend.FcmTokens.ContainsKey(FirebaseMessaging.Token));
         Assert.Equal(12, LoaderManager.Instance.sprites.Count(s => s != null));
+        // The bar follows the preload: 11 of the 12 sprites are in while the last one loads.
+        Assert.Equal(11f / 12, App.BootProgress, 3);
         Assert.Null(GameObject.Find("ResourceLoader(Clone)"));
         Assert.NotNull(Object.FindObjectOfType<BackButtonManager>());
         Assert.NotNull(NativeOSFeatures.Instance);
