@@ -85,7 +85,7 @@ public class BackendHelper : MonoBehaviour {
 			JSONObject topFriendsByLevelData = new JSONObject();
 			JSONArray allFriendsData = new JSONArray();
 
-			foreach (JSONNode friendData in data["data"].Children) {
+			foreach (JSONNode friendData in (data ?? new JSONObject())["data"].Children) {
 				// Levels are keyed as "map_level", e.g. map 2 level 7 gives "2_7", the same format
 				// FriendProgress looks up.
 				string fullLevel = friendData["maxPlayedMapIndex"].Value + "_" + friendData["maxPlayedLevel"].Value;
@@ -143,10 +143,13 @@ public class BackendHelper : MonoBehaviour {
 
 		SELVILINDebug.Log("WWW Text: " + www.text + "\nWWW Error: " + www.error);
 
-		if (callback != null) {
-			callback(JSON.Parse(www.text));
+		try {
+			if (callback != null) {
+				callback(JSON.Parse(www.text));
+			}
+		} finally {
+			www.Dispose();
 		}
-		www.Dispose();
 	}
 
 	void Update() {

@@ -209,9 +209,9 @@ public class FBHelper {
 					topFriendsByLevelData = topFriendsByLevel.AsObject;
 					allFriendsData = allFriends.AsArray;
 
-					// With no friends no downloads start, so fetchingData would stay true and the
-					// friend accessors would keep returning empty data.
+					// With no friends no downloads start, so loading ends here.
 					noFbFriends = allFriendsData.Count == 0;
+					fetchingData = !noFbFriends;
 
 					int count = 0;
 					foreach (JSONObject friend in allFriendsData) {

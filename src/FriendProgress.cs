@@ -30,8 +30,9 @@ public class FriendProgress : MonoBehaviour {
 		userPicture.GetComponent<RawImage>().texture = FBHelper.UserPicture;
 		userName.GetComponent<Text>().text = FBHelper.UserName;
 		userScore.GetComponent<Text>().text = Singleton<ProfileManager>.Instance.Score.ToString();
-		// The dictionary indexer throws if this friend's picture has not finished downloading.
-		Texture2D picTexture = FBHelper.ProfilePictures[FBHelper.TopFriendsByLevel[fullLevel]["fbId"].Value];
+		// A friend whose picture has not finished downloading is shown without it.
+		Texture2D picTexture;
+		FBHelper.ProfilePictures.TryGetValue(FBHelper.TopFriendsByLevel[fullLevel]["fbId"].Value, out picTexture);
 		if (picTexture != null) {
 			friendPicture.GetComponent<RawImage>().texture = picTexture;
 		}

@@ -220,7 +220,7 @@ public static class GameData
 
             if (task.IsFaulted || task.IsCanceled)
             {
-                SELVILINDebug.Log("From Save Data: " + task.Exception.ToString());
+                SELVILINDebug.Log("From Save Data: " + task.Exception);
                 success = false;
             }
             else
@@ -239,7 +239,7 @@ public static class GameData
                 Popup popup = Popup.Alert(GameObject.Find("Canvas"), success ? "Great!!!" : "Oops!!!", success ? "Saved to cloud successfully..." : "Something went wrong. Try again later...");
                 popup.SetPopupHeight(100f);
             }
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     public static void LoadFromCloud(bool showPopup = false, UnityAction<bool> callback = null)
@@ -257,7 +257,7 @@ public static class GameData
 
             if (task.IsFaulted || task.IsCanceled)
             {
-                SELVILINDebug.Log("From Load Data: " + task.Exception.ToString());
+                SELVILINDebug.Log("From Load Data: " + task.Exception);
                 success = false;
             }
             else
@@ -308,7 +308,7 @@ public static class GameData
             {
                 callback(success);
             }
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 }
 
@@ -367,7 +367,7 @@ public class SaveGameData
         money = 0;
         levels = new System.Collections.Generic.List<LevelData>();
         allLevelsUnlockedMaps = new System.Collections.Generic.List<int>();
-        timestamp = DateTime.Today;
+        timestamp = DateTime.Now;
     }
 
     public void AddAllLevelsUnlockedMap(int mapIndex)

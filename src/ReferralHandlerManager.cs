@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Firebase;
 using Firebase.Analytics;
 using Firebase.Database;
@@ -51,7 +52,7 @@ public class ReferralHandlerManager : Singleton<ReferralHandlerManager>
                     SELVILINDebug.LogError(
                       "Could not resolve all Firebase dependencies: " + dependencyStatus);
                 }
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
         else
         {
@@ -217,8 +218,8 @@ public class ReferralHandlerManager : Singleton<ReferralHandlerManager>
                 DataSnapshot snapshot = task.Result;
                 if (snapshot.Value == null && !PlayerPrefsX.HasKey("PlayerCreated"))
                 {
-                    reference.Child("users").Child(uid).Child("Refer_by").SetValueAsync(PlayerPrefsX.GetString("ReferrerUID"));
-                    reference.Child("users").Child(uid).Child("Refer_count").SetValueAsync(0);
+                    FirebaseDatabase.DefaultInstance.RootReference.Child("users").Child(uid).Child("Refer_by").SetValueAsync(PlayerPrefsX.GetString("ReferrerUID"));
+                    FirebaseDatabase.DefaultInstance.RootReference.Child("users").Child(uid).Child("Refer_count").SetValueAsync(0);
 
                     if (PlayerPrefsX.HasKey("ReferrerUID"))
                     {
@@ -228,7 +229,7 @@ public class ReferralHandlerManager : Singleton<ReferralHandlerManager>
                     PlayerPrefsX.SetInt("PlayerCreated", 1);
                 }
             }
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
 
         FirebaseDatabase.DefaultInstance.GetReference("/users/" + uid + "/Refer_count/").GetValueAsync().ContinueWith(task =>
         {
@@ -238,7 +239,7 @@ public class ReferralHandlerManager : Singleton<ReferralHandlerManager>
             else if (task.IsCompleted)
             {
                 DataSnapshot snapshot = task.Result;
-                if (snapshot.Value.ToString() != "0")
+                if (snapshot.Value != null && snapshot.Value.ToString() != "0")
                 {
                     FirebaseDatabase.DefaultInstance.GetReference("/users/" + uid).ChildAdded += HandleChildAdded2;
                 }

@@ -21,14 +21,12 @@ public class ServicesTests : IDisposable {
     static readonly FacebookAccount facebook0 = FacebookAccount.Current;
     int errors0;
 
-    // No game code threw while the test ran, but for the known one: a new player's AfterLogIn reads
-    // its Refer_count before it is written (snapshot.Value is null). Both services sign out again.
+    // No game code threw while the test ran. Both services sign out again.
     public void Dispose() {
         SignOutBoth();
         PlayGamesAccount.Current = playGames0;
         FacebookAccount.Current = facebook0;
-        Assert.Empty(EngineHost.Exceptions.Skip(errors0).Where(e =>
-            !(e is NullReferenceException && e.StackTrace.Contains("ReferralHandlerManager.<AfterLogIn>"))));
+        Assert.Empty(EngineHost.Exceptions.Skip(errors0));
     }
 
     /// <summary>Loads the Menu signed out of both services, with a new Play Games player.</summary>
@@ -117,8 +115,8 @@ public class ServicesTests : IDisposable {
     }
 
     // Job 18: signed out, Save too asks to sign in first and then saves. A save is stamped with its
-    // day; Load restores the cloud copy only when it is newer than the local save: one of the same
-    // day is kept, an older one is replaced by the cloud copy.
+    // time; Load restores the cloud copy only when it is newer than the local save: the same copy is
+    // kept, an older one, even of the same day, is replaced by the cloud copy.
     [Fact]
     public void CloudLoadRestoresOnlyACopyNewerThanTheLocalSave() {
         Menu();
@@ -133,15 +131,13 @@ public class ServicesTests : IDisposable {
         Assert.Equal(20, Money);
         EngineHost.Run(() => {
             using (var file = File.Create(LocalSave)) {
-                new BinaryFormatter().Serialize(file, new SaveGameData { Timestamp = DateTime.Today.AddDays(-1) });
+                new BinaryFormatter().Serialize(file, new SaveGameData { Timestamp = DateTime.Today });
             }
         });
         Settings("LoadFromCloud");
         Great("Restored from cloud successfully...");
         Assert.Equal(500, Money);
-        using (var file = File.OpenRead(LocalSave)) {
-            Assert.Equal(DateTime.Today, ((SaveGameData)new BinaryFormatter().Deserialize(file)).Timestamp);
-        }
+        Assert.Equal(File.ReadAllBytes(CloudSave), File.ReadAllBytes(LocalSave));
     }
 
     // Job 19: from the settings: sign in (the player id is kept for the backend), then the
@@ -285,6 +281,23 @@ public class ServicesTests : IDisposable {
         var progress = UnityEngine.Object.FindObjectOfType<FriendProgress>();
         Func<Transform, string> text = t => t.GetComponent<Text>().text;
         Assert.Equal(new[] { "Dee Fox", "80", "Pat Player" }, new[] { text(progress.friendName), text(progress.friendScore), text(progress.userName) });
+    }
+
+    // Job 20: when the backend can't be reached, logging in from the profile says no friends play
+    // and the loader goes.
+    [Fact]
+    public void FacebookLoginWithoutTheBackendShowsNoFriends() {
+        Menu();
+        Facebook(("Ann Lee", 1, 50));
+        string url = Constants.backEndUrl;
+        Constants.backEndUrl = "http://127.0.0.1:1/";
+        try {
+            App.Click("Profile");
+            App.Click("ProfilePanel/FBLogin");
+            App.Until(() => GameObject.Find("ProfilePanel/Container/NoFriends") != null && !LoaderShown);
+        } finally {
+            Constants.backEndUrl = url;
+        }
     }
 
     // Jobs 20 and 19: a level's score gain uploads the player's progress to the backend and the new

@@ -1,4 +1,4 @@
-// Stands in for Unity's player loop: the frame driver (EngineHost), life-cycle messages, Instantiate, Destroy, coroutines, invokes, Time.
+// Stands in for Unity's player loop: the frame driver (EngineHost), life-cycle messages, Instantiate, Destroy, coroutines, invokes, Time, the main thread's SynchronizationContext.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -116,15 +116,27 @@ namespace UnityEngine {
 
         internal void Run(Action body) {
             bool outer = Engine.onMain;
+            SynchronizationContext context = SynchronizationContext.Current;
             Engine.onMain = true;
+            SynchronizationContext.SetSynchronizationContext(MainLoopContext.Instance);
             try {
                 Task t = new Task(body);
                 t.RunSynchronously(this);
                 if (t.IsFaulted) ExceptionDispatchInfo.Capture(t.Exception.InnerException).Throw();
             } finally {
                 Engine.onMain = outer;
+                SynchronizationContext.SetSynchronizationContext(context);
             }
         }
+    }
+
+    // Unity's UnitySynchronizationContext, current on the main thread: a post runs on the main loop
+    // at the next frame.
+    sealed class MainLoopContext : SynchronizationContext {
+        internal static readonly MainLoopContext Instance = new MainLoopContext();
+
+        public override void Post(SendOrPostCallback d, object state) { EngineHost.Post(() => d(state)); }
+        public override SynchronizationContext CreateCopy() { return this; }
     }
 
     internal static class Engine {
