@@ -24,6 +24,9 @@ public class LevelManager : Singleton<LevelManager> {
      * -1: word already exist in the extra words list
      */
     private int extraWordStatus = -2;
+    // Set while a word is looked up; the next lookup waits for it, as they share extraWordStatus.
+    private bool extraWordChecking;
+    private Coroutine hintCountdown;
     private GameObject shopPanel, shopPanelPrefab, targetPrefab, friendProgressPrefab, timerObj, tutorialGameObject;
 
     // Use this for initialization
@@ -456,7 +459,10 @@ public class LevelManager : Singleton<LevelManager> {
     #region HINT ANIMATION
     /** This will animate the hint button after 20s of idle time, each time anything changes, this has to be restarted */
     public void StartCountdownToAnimateHint(GameObject hintButton) {
-        StartCoroutine(CountdownToAnimateHint(20, hintButton));
+        if (hintCountdown != null) {
+            StopCoroutine(hintCountdown);
+        }
+        hintCountdown = StartCoroutine(CountdownToAnimateHint(20, hintButton));
     }
     public IEnumerator CountdownToAnimateHint(int countDown, GameObject hintButton) {
         int tempCountDown = countDown;
@@ -711,10 +717,9 @@ public class LevelManager : Singleton<LevelManager> {
                 .Where(x => x.Words.ToLower() == generatedString.ToLower()).FirstOrDefault();
             // Status 1 needs a dictionary hit that is neither a puzzle word nor an extra word
             // already found. A hit that is already in extraWords gives -1.
-            if (d != null && !words.Contains(d.ToString()) && !extraWords.Contains(d.ToString())) {
-                extraWords.Add(d.ToString());
+            if (d != null && !words.Contains(d.ToString()) && !extraWords.Contains(generatedString)) {
                 extraWordStatus = 1;
-            } else if (d != null && !words.Contains(d.ToString()) && extraWords.Contains(d.ToString())) {
+            } else if (d != null && !words.Contains(d.ToString()) && extraWords.Contains(generatedString)) {
                 extraWordStatus = -1;
             } else {
                 extraWordStatus = 0;
@@ -725,7 +730,9 @@ public class LevelManager : Singleton<LevelManager> {
 
     IEnumerator StartQueryThread(string word, GameObject go) {
         // The dictionary lookup runs off the main thread, and its result comes back only through
-        // extraWordStatus.
+        // extraWordStatus, so one lookup runs at a time.
+        yield return new WaitUntil(() => !extraWordChecking);
+        extraWordChecking = true;
         System.Threading.Thread t = new System.Threading.Thread(() => CheckingExtraWord(word));
         t.Start();
         t.IsBackground = true;
@@ -737,6 +744,7 @@ public class LevelManager : Singleton<LevelManager> {
         ExtraWordAnimation(word, go);
         // Put back to -2 so the next check waits for its own result and doesn't reuse this one.
         extraWordStatus = -2;
+        extraWordChecking = false;
         yield return null;
     }
 

@@ -75,11 +75,13 @@ public class WordsTests {
         Assert.False(dictionary.WordWithPrefixExists("x"));
         Assert.Equal(new[] { "cat" }, Sorted(dictionary.Search("c?t")));
         Assert.Equal(new[] { "cat", "cats" }, Sorted(dictionary.Search("c*")));
+        Assert.Equal("cats", (string)dictionary.SearchFirst("ca?s"));
         Assert.Equal(new[] { "act", "cat" }, Sorted(dictionary.FindAnagrams("TAC")));
         Assert.Contains(dictionary.FindPhraseAnagrams("dogcat"), phrase => phrase.Select(w => (string)w).SequenceEqual(new[] { "dog", "cat" }));
         Assert.Equal(new[] { "act", "at", "cat" }, Sorted(dictionary.FindAnagramsOfSubset("tac")));
         Assert.Equal(new[] { "at", "cat", "cats" }, Sorted(dictionary.FindSubWords("cats")));
         Assert.Equal(words.OrderBy(w => w), Sorted(dictionary.GetAllWords()));
+        Assert.Equal(words.OrderBy(w => w), Sorted(dictionary.Where(w => dictionary.GetAllWords().Count == words.Length)));
     }
 
     [Fact]

@@ -15,8 +15,8 @@ namespace Gamelogic.Words.Dictionaries
 		private TrieDictionaryNode rootNode;
 
 		/// <summary>
-		/// One stack is shared by enumeration and GetAllWords, so running both at once, or nesting
-		/// two enumerations, clears the other's pending nodes.
+		/// The pending nodes of GetAllWords; each enumeration keeps its own stack, so enumerations
+		/// can be nested or run alongside GetAllWords.
 		/// </summary>
 		private readonly Stack<TrieDictionaryNode> processStack = new Stack<TrieDictionaryNode>();
 
@@ -48,7 +48,7 @@ namespace Gamelogic.Words.Dictionaries
 
 		public IEnumerator<Word> GetEnumerator()
 		{
-			processStack.Clear();
+			var processStack = new Stack<TrieDictionaryNode>();
 			processStack.Push(rootNode);
 
 			while (processStack.Count > 0)
@@ -518,9 +518,9 @@ namespace Gamelogic.Words.Dictionaries
 
 		private Word SearchFirst(TrieDictionaryNode currentNode, int index, Word pattern, bool consumed)
 		{
-			// Returns as soon as any word node is reached, even before the pattern is used up, so
-			// the result can be shorter than the pattern.
-			if (currentNode.Word != null)
+			// Returns the first word node reached once the whole pattern is used up, as Search
+			// collects them.
+			if (pattern.Length <= index && currentNode.Word != null)
 			{
 				return currentNode.Word;
 			}
