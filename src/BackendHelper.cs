@@ -6,8 +6,8 @@ using SimpleJSON;
 
 public class BackendHelper : MonoBehaviour {
 	/// <summary>
-	/// Starts true and is cleared only when the backend reports a version not newer than
-	/// Application.version, so it stays true if the request or parse fails.
+	/// Starts true and is cleared unless the backend reports a version newer than
+	/// Application.version, so a failed request or parse lets play go on.
 	/// </summary>
 	public static bool updateAvailable = true;
 

@@ -55,7 +55,10 @@ public class FBHelper {
 
 	public static Texture2D UserPicture {
 		get {
-			return pictures[UserId];
+			// Null until the picture has been downloaded.
+			Texture2D picture;
+			pictures.TryGetValue(UserId, out picture);
+			return picture;
 		}
 	}
 

@@ -46,10 +46,10 @@ public static class Utility {
     /// Gives the downloaded texture to the callback, or null when the download failed.
     /// </summary>
     public static IEnumerator DownloadTexture(string url, UnityAction<Texture2D> callback) {
-        WWW www = new WWW(url);
-        yield return www;
-        callback(string.IsNullOrEmpty(www.error) ? www.texture : null);
-        www.Dispose();
+        using (WWW www = new WWW(url)) {
+            yield return www;
+            callback(string.IsNullOrEmpty(www.error) ? www.texture : null);
+        }
     }
 
     /// <summary>

@@ -300,6 +300,18 @@ public class ServicesTests : IDisposable {
         }
     }
 
+    // Job 20: with a Facebook session kept from an earlier run, the settings open before the
+    // player's picture has been fetched.
+    [Fact]
+    public void SettingsOpenBeforeTheFacebookPictureIsFetched() {
+        Menu();
+        Facebook();
+        EngineHost.Run(() => FB.LogInWithReadPermissions());
+        App.Frames(1);
+        Settings();
+        Assert.True(FBHelper.IsLoggedIn && GameObject.Find("SettingsPanel") != null);
+    }
+
     // Jobs 20 and 19: a level's score gain uploads the player's progress to the backend and the new
     // total score to the Play Games leaderboard.
     [Fact]
