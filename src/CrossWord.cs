@@ -76,37 +76,37 @@ public class CrossWord : CustomGridMaker<LetterButtonTile>, ILetterTileButtonLis
         }
     }
 
-    private int flag;
+    private int tutorialStep;
     private bool tutorialShown;
     public void ShowTutorial()
     {
         tutorialShown = true;
-        // flag counts tutorial steps: 0 points at the clues, 1 at the grid, 2 at the letter panel,
+        // tutorialStep counts the steps: 0 points at the clues, 1 at the grid, 2 at the letter panel,
         // and any later Next ends it.
-        flag = 0;
+        tutorialStep = 0;
         if (LevelManager.Instance.CurrentLevel == 3)
         {
             LevelManager.Instance.ShowTutorial(
             (Tutorial tutorial) => // onNext
             {
-                if (flag == 1)
+                if (tutorialStep == 1)
                 {
                     tutorial.SetPointer(GameObject.Find("Grid").GetComponent<RectTransform>(), Tutorial.Direction.Bottom);
                     tutorial.text.text = "This is the game grid. Tap here to reveal corresponding clues";
-                    flag++;
+                    tutorialStep++;
                 }
-                else if (flag == 0)
+                else if (tutorialStep == 0)
                 {
                     tutorial.SetPointer(clues.GetComponent<RectTransform>(), Tutorial.Direction.Top);
                     tutorial.text.text = "Access the crossword clues here.";
-                    flag++;
+                    tutorialStep++;
                 }
-                else if (flag == 2)
+                else if (tutorialStep == 2)
                 {
                     tutorial.MoveTutorial(900);
                     tutorial.SetPointer(letterPanel.GetComponent<RectTransform>(), Tutorial.Direction.Top);
                     tutorial.text.text = "Tap a letter here then a tile above.";
-                    flag++;
+                    tutorialStep++;
                 }
                 else
                 {
@@ -198,22 +198,22 @@ public class CrossWord : CustomGridMaker<LetterButtonTile>, ILetterTileButtonLis
         {
             // Each clue is split at its first '.' only, e.g. "12A. Capital city" gives "12A" and "
             // Capital city", with the key part coloured green.
-            String[] tempClues = LevelManager.Instance.Clues[i].Split(new Char[] { '.' }, 2);
+            String[] clueParts = LevelManager.Instance.Clues[i].Split(new Char[] { '.' }, 2);
 
             // A key such as "12A" matches to Numeric "12" and Alpha "A".
             Regex regex = new Regex("(?<Numeric>[0-9]*)(?<Alpha>[a-zA-Z]*)");
-            var m = regex.Match(tempClues[0]);
+            var m = regex.Match(clueParts[0]);
             String alpha = m.Groups["Alpha"].ToString();
             String numeric = m.Groups["Numeric"].ToString();
 
-            tempClues[0] = "<color=#00A651FF>" + tempClues[0] + ".</color>";
+            clueParts[0] = "<color=#00A651FF>" + clueParts[0] + ".</color>";
 
             if(!clueStrings.ContainsKey(numeric))
             {
                 clueStrings.Add(numeric, new Dictionary<string, string>());
             }
 
-            string combinedClues = String.Join(" ", tempClues);
+            string combinedClues = String.Join(" ", clueParts);
             // Keys are stored in upper case, so "1a" and "1A" share one entry; a second clue for the
             // same key is appended on a new line.
             if (clueStrings[numeric].ContainsKey(alpha.ToUpper()))

@@ -188,9 +188,9 @@ public abstract class CustomGridMaker<TCell> : MonoBehaviour where TCell : TileC
                 }
                 // The step between the first two matched cells gives the word's direction, for
                 // example (0,1) for a word read along increasing Y.
-                var direction1 = pointList[1].Subtract(pointList[0]);
-                var before = pointList.First().MoveBackBy(direction1);
-                var after = pointList.Last().MoveBy(direction1);
+                var wordDirection = pointList[1].Subtract(pointList[0]);
+                var before = pointList.First().MoveBackBy(wordDirection);
+                var after = pointList.Last().MoveBy(wordDirection);
                 if (!stringGrid.Contains(before) || stringGrid[before] == "-")
                 {
                     if (!stringGrid.Contains(after) || stringGrid[after] == "-")

@@ -23,11 +23,11 @@ public class Demo : MonoBehaviour {
         ToConsole(validWord.ToString());
     }
 
-    private void ToConsole(IEnumerable<Dictionary> people)
+    private void ToConsole(IEnumerable<Dictionary> words)
     {
-        foreach (Dictionary aPerson in people)
+        foreach (Dictionary word in words)
         {
-            ToConsole(aPerson.ToString());
+            ToConsole(word.ToString());
         }
     }
 

@@ -30,7 +30,7 @@ public class FindTheAnswer : CustomGridMaker<LetterButtonTile>, ILetterTileButto
     private int wordCount;
     private Dictionary<string, int> letterRepeatCount = new Dictionary<string, int>();
     private List<char> letters;
-    private int flag;
+    private int tutorialStep;
     private bool tutorialShown;
 
     private void Start()
@@ -80,16 +80,16 @@ public class FindTheAnswer : CustomGridMaker<LetterButtonTile>, ILetterTileButto
         // Set before checking the level, so on any other level the tutorial is skipped once and
         // Update stops calling this every frame.
         tutorialShown = true;
-        flag = 0;
+        tutorialStep = 0;
         // Only level 4 of this mode has a tutorial; the first tap shows the clue pointer, the
         // second tap or a skip ends it.
         if (LevelManager.Instance.CurrentLevel == 4) {
             LevelManager.Instance.ShowTutorial((Tutorial tutorial) =>
             {
-                if (flag == 0) {
+                if (tutorialStep == 0) {
                     tutorial.SetPointer(clue.GetComponent<RectTransform>(), Tutorial.Direction.Top);
                     tutorial.text.text = "The clue to your answer.";
-                    flag++;
+                    tutorialStep++;
                 }
                 else {
                     tutorial.EndTutorial();

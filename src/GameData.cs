@@ -264,7 +264,7 @@ public static class GameData
             {
                 SELVILINDebug.Log("File downloaded.");
 
-                bool flag = true;
+                bool restoreCloudCopy = true;
 
                 BinaryFormatter bf = new BinaryFormatter();
                 bf.Binder = new SaveGameDataBinder();
@@ -280,7 +280,7 @@ public static class GameData
 
                     if (saveGameData.Timestamp.CompareTo(localSaveGameData.Timestamp) <= 0)
                     {
-                        flag = false;
+                        restoreCloudCopy = false;
                     }
                     else
                     {
@@ -289,7 +289,7 @@ public static class GameData
                     }
                 }
 
-                if (flag)
+                if (restoreCloudCopy)
                 {
                     saveGameData.RestoreData();
                     Singleton<LoaderManager>.Instance.DisableLoader();

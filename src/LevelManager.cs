@@ -85,8 +85,8 @@ public class LevelManager : Singleton<LevelManager> {
         get {
             if (clues == null) {
                 clues = new List<string>();
-                foreach (JSONNode truncatedClue in puzzle["clues"].Children) {
-                    clues.Add(truncatedClue.Value);
+                foreach (JSONNode clue in puzzle["clues"].Children) {
+                    clues.Add(clue.Value);
                 }
             }
             List<string> ret = new List<string>(clues);
@@ -112,8 +112,8 @@ public class LevelManager : Singleton<LevelManager> {
         get {
             if (grid == null) {
                 grid = new List<char[]>();
-                foreach (JSONNode truncatedGrid in puzzle["grid"].Children) {
-                    grid.Add(truncatedGrid.Value.ToUpper().ToCharArray());
+                foreach (JSONNode row in puzzle["grid"].Children) {
+                    grid.Add(row.Value.ToUpper().ToCharArray());
                 }
             }
             // The list is copied, but the char arrays inside are the same objects as the cache.

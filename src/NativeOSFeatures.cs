@@ -93,12 +93,12 @@ public class NativeOSFeatures : MonoBehaviour
 
     public int SendNotification(int id, long delayMs, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "")
     {
-        AndroidJavaClass unity = GetAndroidJavaClass("NativeAndroidFeatures");
-        if (unity != null)
+        AndroidJavaClass pluginClass = GetAndroidJavaClass("NativeAndroidFeatures");
+        if (pluginClass != null)
         {
             // The colour is packed as 0xRRGGBB with alpha dropped: (255, 68, 68) gives 16711680 +
             // 17408 + 68 = 16729156. message fills two argument positions.
-            unity.CallStatic("SetNotification", id, delayMs, title, message, message, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, bigIcon, "notify_icon_small", bgColor.r * 65536 + bgColor.g * 256 + bgColor.b, Application.identifier);
+            pluginClass.CallStatic("SetNotification", id, delayMs, title, message, message, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, bigIcon, "notify_icon_small", bgColor.r * 65536 + bgColor.g * 256 + bgColor.b, Application.identifier);
         }
 
         return id;
@@ -118,12 +118,12 @@ public class NativeOSFeatures : MonoBehaviour
 
     public int SendRepeatingNotification(int id, long delayMs, CalendarUnit repeatInterval, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "")
     {
-        AndroidJavaClass unity = GetAndroidJavaClass("NativeAndroidFeatures");
-        if (unity != null)
+        AndroidJavaClass pluginClass = GetAndroidJavaClass("NativeAndroidFeatures");
+        if (pluginClass != null)
         {
             // Same argument layout as SetNotification, with the interval in minutes inserted after
             // the second message.
-            unity.CallStatic("SetRepeatingNotification", id, delayMs, title, message, message, (int)repeatInterval, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, bigIcon, "notify_icon_small", bgColor.r * 65536 + bgColor.g * 256 + bgColor.b, Application.identifier);
+            pluginClass.CallStatic("SetRepeatingNotification", id, delayMs, title, message, message, (int)repeatInterval, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, bigIcon, "notify_icon_small", bgColor.r * 65536 + bgColor.g * 256 + bgColor.b, Application.identifier);
         }
 
         return id;
@@ -131,19 +131,19 @@ public class NativeOSFeatures : MonoBehaviour
 
     public void CancelNotification(int id)
     {
-        AndroidJavaClass unity = GetAndroidJavaClass("NativeAndroidFeatures");
-        if (unity != null)
+        AndroidJavaClass pluginClass = GetAndroidJavaClass("NativeAndroidFeatures");
+        if (pluginClass != null)
         {
-            unity.CallStatic("CancelPendingNotification", id);
+            pluginClass.CallStatic("CancelPendingNotification", id);
         }
     }
 
     public void ClearNotifications()
     {
-        AndroidJavaClass unity = GetAndroidJavaClass("NativeAndroidFeatures");
-        if (unity != null)
+        AndroidJavaClass pluginClass = GetAndroidJavaClass("NativeAndroidFeatures");
+        if (pluginClass != null)
         {
-            unity.CallStatic("ClearShowingNotifications");
+            pluginClass.CallStatic("ClearShowingNotifications");
         }
     }
 

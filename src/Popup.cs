@@ -158,10 +158,10 @@ public class Popup : MonoBehaviour
             popup.body.text = body;
         }
 
-        UnityAction unityAction = () =>
+        UnityAction okAction = () =>
         {
             Singleton<SoundManager>.Instance.PlayButtonClickSound();
-            Singleton<BackButtonManager>.Instance.DeregisterForBackButton(popup.gameObject.name); ;
+            Singleton<BackButtonManager>.Instance.DeregisterForBackButton(popup.gameObject.name);
             popup.Destroy();
 
             if (okButton != null)
@@ -170,10 +170,10 @@ public class Popup : MonoBehaviour
             }
         };
 
-        UnityAction unityAction2 = () =>
+        UnityAction cancelAction = () =>
         {
             Singleton<SoundManager>.Instance.PlayButtonClickSound();
-            Singleton<BackButtonManager>.Instance.DeregisterForBackButton(popup.gameObject.name); ;
+            Singleton<BackButtonManager>.Instance.DeregisterForBackButton(popup.gameObject.name);
             popup.Destroy();
 
             if (cancelButton != null)
@@ -183,19 +183,19 @@ public class Popup : MonoBehaviour
         };
 
         // Every prefab built through this path needs an ok button; cancel is optional.
-        popup.ok.onClick.AddListener(unityAction);
+        popup.ok.onClick.AddListener(okAction);
 
         // The back button is keyed by the popup object's name, so two open popups from one prefab
         // share one key. With no cancel button, back takes the OK path.
         if (popup.cancel != null)
         {
-            popup.cancel.onClick.AddListener(unityAction2);
+            popup.cancel.onClick.AddListener(cancelAction);
 
-            Singleton<BackButtonManager>.Instance.RegisterForBackButton(false, popup.gameObject.name, unityAction2);
+            Singleton<BackButtonManager>.Instance.RegisterForBackButton(false, popup.gameObject.name, cancelAction);
         }
         else
         {
-            Singleton<BackButtonManager>.Instance.RegisterForBackButton(false, popup.gameObject.name, unityAction);
+            Singleton<BackButtonManager>.Instance.RegisterForBackButton(false, popup.gameObject.name, okAction);
         }
     }
 
@@ -241,7 +241,7 @@ public class Popup : MonoBehaviour
 
         SetScoreBoard(popup, "ScoreBoardPanel");
 
-        UnityAction unityAction = () =>
+        UnityAction backAction = () =>
         {
             Singleton<SoundManager>.Instance.PlayButtonClickSound();
             Singleton<BackButtonManager>.Instance.DeregisterForBackButton(popup.gameObject.name);
@@ -254,9 +254,9 @@ public class Popup : MonoBehaviour
         };
 
         Button backButtonComponent = popup.popupTransform.Find("Back").GetComponent<Button>();
-        backButtonComponent.onClick.AddListener(unityAction);
+        backButtonComponent.onClick.AddListener(backAction);
 
-        Singleton<BackButtonManager>.Instance.RegisterForBackButton(false, popup.gameObject.name, unityAction);
+        Singleton<BackButtonManager>.Instance.RegisterForBackButton(false, popup.gameObject.name, backAction);
     }
 
     /// <summary>
@@ -272,9 +272,9 @@ public class Popup : MonoBehaviour
 
     static void SetMoneyBag(Popup popup, string container)
     {
-        GameObject scoreBoardPrefab = (GameObject)Resources.Load("Prefabs/Common/MoneyBag", typeof(GameObject));
-        GameObject scoreBoardGameObject = Instantiate(scoreBoardPrefab);
-        scoreBoardGameObject.transform.SetParent(popup.popupTransform.Find(container).transform, false);
+        GameObject moneyBagPrefab = (GameObject)Resources.Load("Prefabs/Common/MoneyBag", typeof(GameObject));
+        GameObject moneyBagGameObject = Instantiate(moneyBagPrefab);
+        moneyBagGameObject.transform.SetParent(popup.popupTransform.Find(container).transform, false);
     }
 
     /// <summary>

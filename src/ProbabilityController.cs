@@ -16,13 +16,13 @@ public class ProbabilityController
             return -x.CompareTo(y);
         });
 
-        float[] probabiltyArray = new float[items.Length];
+        float[] probabilityArray = new float[items.Length];
         for (int i = 0; i < items.Length; i++)
         {
-            probabiltyArray[i] = items[i].Percent;
+            probabilityArray[i] = items[i].Percent;
         }
 
-        int index = GetRandom(probabiltyArray);
+        int index = GetRandom(probabilityArray);
         return index;
     }
 

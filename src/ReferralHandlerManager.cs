@@ -72,7 +72,7 @@ public class ReferralHandlerManager : Singleton<ReferralHandlerManager>
 
     #region Firebase event handler
 
-    void HandleChildAdded(object sender, ChildChangedEventArgs args)
+    void HandleReferByAdded(object sender, ChildChangedEventArgs args)
     {
         if (args.DatabaseError != null)
         {
@@ -82,13 +82,13 @@ public class ReferralHandlerManager : Singleton<ReferralHandlerManager>
 
         if(args.Snapshot.Key.ToString() == "Refer_by")
         {
-            string currentRootValue = args.Snapshot.Value.ToString();
+            string referrerUid = args.Snapshot.Value.ToString();
             SELVILINDebug.Log("Add 100 money for clicking referral");
             clickReferralCounter++;
             string referrerCounter = string.Empty;
 
             FirebaseDatabase.DefaultInstance
-            .GetReference("/users/" + currentRootValue + "/Refer_count/")
+            .GetReference("/users/" + referrerUid + "/Refer_count/")
             .GetValueAsync().ContinueWith(task =>
             {
                 if (task.IsFaulted)
@@ -100,14 +100,14 @@ public class ReferralHandlerManager : Singleton<ReferralHandlerManager>
                     referrerCounter = snapshot.Child("/").Value.ToString();
 
                     FirebaseDatabase.DefaultInstance
-                    .GetReference("/users/" + currentRootValue).Child("Refer_count")
+                    .GetReference("/users/" + referrerUid).Child("Refer_count")
                     .SetValueAsync(int.Parse(referrerCounter) + 1);
                 }
             });
         }
     }
 
-    void HandleChildAdded2(object sender, ChildChangedEventArgs args)
+    void HandleReferCountAdded(object sender, ChildChangedEventArgs args)
     {
         if (args.DatabaseError != null)
         {
@@ -223,7 +223,7 @@ public class ReferralHandlerManager : Singleton<ReferralHandlerManager>
 
                     if (PlayerPrefsX.HasKey("ReferrerUID"))
                     {
-                        FirebaseDatabase.DefaultInstance.GetReference("/users/" + uid).ChildAdded += HandleChildAdded;
+                        FirebaseDatabase.DefaultInstance.GetReference("/users/" + uid).ChildAdded += HandleReferByAdded;
                     }
 
                     PlayerPrefsX.SetInt("PlayerCreated", 1);
@@ -241,7 +241,7 @@ public class ReferralHandlerManager : Singleton<ReferralHandlerManager>
                 DataSnapshot snapshot = task.Result;
                 if (snapshot.Value != null && snapshot.Value.ToString() != "0")
                 {
-                    FirebaseDatabase.DefaultInstance.GetReference("/users/" + uid).ChildAdded += HandleChildAdded2;
+                    FirebaseDatabase.DefaultInstance.GetReference("/users/" + uid).ChildAdded += HandleReferCountAdded;
                 }
             }
         });

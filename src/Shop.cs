@@ -114,10 +114,10 @@ public class Shop : MonoBehaviour
 		//Finally adjust container size for all items
 		float singlePCItemHeight = shoppingItemPrefab.transform.GetComponent<RectTransform>().sizeDelta.y;
 		float itemsInPCHeight = singlePCItemHeight * allProducts.allProducts.Count;
-		float itemsInOtheHeight = singlePCItemHeight * products.Count;
-		float spcingHeight = (productsContainer.GetComponent<VerticalLayoutGroup>().spacing * (allProducts.allProducts.Count + products.Count));
+		float itemsInOtherHeight = singlePCItemHeight * products.Count;
+		float spacingHeight = (productsContainer.GetComponent<VerticalLayoutGroup>().spacing * (allProducts.allProducts.Count + products.Count));
 		Vector2 containerSize = productsContainer.transform.GetComponent<RectTransform>().sizeDelta;
-		containerSize.y = itemsInPCHeight + itemsInOtheHeight + spcingHeight;
+		containerSize.y = itemsInPCHeight + itemsInOtherHeight + spacingHeight;
 		productsContainer.transform.GetComponent<RectTransform>().sizeDelta = containerSize;
 	}
 

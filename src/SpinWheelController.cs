@@ -46,9 +46,9 @@ public class SpinWheelController : MonoBehaviour {
     /// <summary>
     /// Adds free spins; a negative count takes them away.
     /// </summary>
-    public void ADDOportunity(int Cant)
+    public void ADDOportunity(int count)
     {
-            numberAttempts += Cant;
+            numberAttempts += count;
 
             UpdateText();
 

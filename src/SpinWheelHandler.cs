@@ -11,10 +11,10 @@ public class SpinWheelHandler : MonoBehaviour
 	/// </summary>
 	public void OpenSpinWheel(string freespins)
     {
-		int numberAttempts_ = int.Parse (freespins);
+		int numberAttempts = int.Parse (freespins);
         spinWheelObj = Instantiate(spinWheelPrefab); 
         spinWheelObj.transform.SetParent(transform, false);
-		spinWheelObj.GetComponent<SpinWheelController>().numberAttempts = numberAttempts_;
+		spinWheelObj.GetComponent<SpinWheelController>().numberAttempts = numberAttempts;
     }
 
     /// <summary>

@@ -30,7 +30,7 @@ public partial class WordFinder : CustomGridMaker<LetterTextTile> {
     /// the next word.
     /// </summary>
     private int currentHintStatus = 0; // 0-End Hint, 1-Start Hint, 2-Second step
-    private int flag;
+    private int tutorialStep;
     private bool tutorialShown;
     private GameObject animatingChar;
 
@@ -53,31 +53,31 @@ public partial class WordFinder : CustomGridMaker<LetterTextTile> {
     public void ShowTutorial()
     {
         tutorialShown = true;
-        flag = 0;
+        tutorialStep = 0;
         // Level 1 walks through four pointers before ending; level 5 has one pointer, for the
         // timer.
         if (LevelManager.Instance.CurrentLevel == 1) {
             LevelManager.Instance.ShowTutorial((Tutorial tutorial) =>
             {
-                if (flag == 0) {
+                if (tutorialStep == 0) {
                     tutorial.SetPointer(GameObject.Find("Hint").GetComponent<RectTransform>(), Tutorial.Direction.Right);
                     tutorial.text.text = "When you get stuck, tap here for hints.";
-                    flag++;
+                    tutorialStep++;
                 }
-                else if (flag == 1) {
+                else if (tutorialStep == 1) {
                     tutorial.SetPointer(scoreText.GetComponent<RectTransform>(), Tutorial.Direction.BottomRight);
                     tutorial.text.text = "Stars scored by you in this level. Also tap here to view level targets.";
-                    flag++;
+                    tutorialStep++;
                 }
-                else if (flag == 2) {
+                else if (tutorialStep == 2) {
                     tutorial.SetPointer(validWordsText.GetComponent<RectTransform>(), Tutorial.Direction.Bottom);
                     tutorial.text.text = "All the words you may find in the grid.";
-                    flag++;
+                    tutorialStep++;
                 }
-                else if (flag == 3) {
+                else if (tutorialStep == 3) {
                     tutorial.SetPointer(GameObject.Find("Grid").GetComponent<RectTransform>(), Tutorial.Direction.Top);
                     tutorial.text.text = "The game grid containing the hidden words.";
-                    flag++;
+                    tutorialStep++;
                 }
                 else {
                     tutorial.EndTutorial();
@@ -93,10 +93,10 @@ public partial class WordFinder : CustomGridMaker<LetterTextTile> {
         else if (LevelManager.Instance.CurrentLevel == 5) {
             LevelManager.Instance.ShowTutorial((Tutorial tutorial) =>
             {
-                if (flag == 0) {
+                if (tutorialStep == 0) {
                     tutorial.SetPointer(LevelManager.Instance.GetTimerObj().GetComponent<RectTransform>(), Tutorial.Direction.Bottom);
                     tutorial.text.text = "This bar shows the time left to complete the puzzle.";
-                    flag++;
+                    tutorialStep++;
                 }
                 else {
                     tutorial.EndTutorial();

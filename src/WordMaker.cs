@@ -30,7 +30,7 @@ public class WordMaker : CustomGridMaker<LetterTextTile>
     public Color hintColor = Color.blue;
     public Color wordFoundColor = Color.black;
 
-    private int flag;
+    private int tutorialStep;
     private bool tutorialShown;
 
     GameObject animatingChar;
@@ -57,22 +57,22 @@ public class WordMaker : CustomGridMaker<LetterTextTile>
     public void ShowTutorial()
     {
         tutorialShown = true;
-        flag = 0;
+        tutorialStep = 0;
         if (Singleton<LevelManager>.Instance.CurrentLevel == 2)
         {
             Singleton<LevelManager>.Instance.ShowTutorial(delegate(Tutorial tutorial)
             {
-                if (flag == 0)
+                if (tutorialStep == 0)
                 {
                     tutorial.SetPointer(newWordText.GetComponent<RectTransform>(), Tutorial.Direction.Bottom);
                     tutorial.text.text = "The last word you have found.";
-                    ++flag;
+                    ++tutorialStep;
                 }
-                else if (flag == 1)
+                else if (tutorialStep == 1)
                 {
                     tutorial.SetPointer(GameObject.Find("GridPanel").GetComponent<RectTransform>(), Tutorial.Direction.Top);
                     tutorial.text.text = "Swipe on these letters to create words.";
-                    ++flag;
+                    ++tutorialStep;
                 }
                 else
                 {
@@ -250,7 +250,7 @@ public class WordMaker : CustomGridMaker<LetterTextTile>
     {
         if (Input.touchCount == 1)
         {
-            RectPoint after = obj.clickedPoint;
+            RectPoint clickedPoint = obj.clickedPoint;
             ChangeSelectedCellsTextColor(textColor);
 
             if (Grid.Contains(obj.clickedPoint) && !Grid[obj.clickedPoint].Visible)
@@ -258,14 +258,14 @@ public class WordMaker : CustomGridMaker<LetterTextTile>
                 return;
             }
 
-            if (selectedPoints.Any() && Grid.GetNeighbors(selectedPoints.Last.Value).Contains(after))
+            if (selectedPoints.Any() && Grid.GetNeighbors(selectedPoints.Last.Value).Contains(clickedPoint))
             {
-                if (!selectedPoints.Contains(after))
+                if (!selectedPoints.Contains(clickedPoint))
                 {
-                    selectedPoints.AddLast(after);
+                    selectedPoints.AddLast(clickedPoint);
                     drawLine.AddPoint(currentCell.LocalPosition, true);
                 }
-                else if (after == selectedPoints.ElementAt(selectedPoints.Count - 2))
+                else if (clickedPoint == selectedPoints.ElementAt(selectedPoints.Count - 2))
                 {
                     selectedPoints.RemoveLast();
                     drawLine.StartLine(Grid[selectedPoints.First.Value].LocalPosition);
