@@ -15,7 +15,7 @@ public class AnimationsHelper : MonoBehaviour
     /// </summary>
     public static void StartMoneyDeductionAnimation(GameObject parent, string text)
     {
-        GameObject anim = Instantiate((Resources.Load("Prefabs/Animations/MoneyDeduction", typeof(GameObject)) as GameObject));
+        GameObject anim = Instantiate(Resources.Load("Prefabs/Animations/MoneyDeduction", typeof(GameObject)) as GameObject);
         anim.transform.SetParent(parent.transform, false);
         UnityEngine.UI.Text txt = anim.GetComponentInChildren<UnityEngine.UI.Text>();
         if (text[0] == '-')
@@ -106,7 +106,7 @@ public class AnimationsHelper : MonoBehaviour
     /// The callback runs even if the animator is missing or inactive, and the loop ends early if
     /// the animator is disabled.
     /// </summary>
-    public static System.Collections.IEnumerator PlayAnimation(GameObject obj, string animationName, System.Int32 loopCount = 0, UnityEngine.Events.UnityAction callback = null)
+    public static IEnumerator PlayAnimation(GameObject obj, string animationName, int loopCount = 0, UnityEngine.Events.UnityAction callback = null)
     {
         Animator animator = obj.GetComponent<Animator>();        
         AnimationClip anim = FindAnimationClip(animator, animationName);        

@@ -334,7 +334,7 @@ public class CrossWord : CustomGridMaker<LetterButtonTile>, ILetterTileButtonLis
     {
         // A move is correct only if every cell of the detected word matches the solution; an empty
         // move list counts as wrong.
-        bool correctMove = currentMoves.Count == 0 ? false : true;
+        bool correctMove = currentMoves.Count != 0;
         foreach(var move in currentMoves)
         {
             if (LevelManager.Instance.Grid[move.X][move.Y].ToString() != Grid[move].Text)

@@ -79,8 +79,7 @@ public abstract class CustomGridMaker<TCell> : MonoBehaviour where TCell : TileC
         get
         {
             var mousePosition3D = GridBuilder.ScreenToWorld(gameObject, Input.mousePosition);
-            var mousePosition = map[mousePosition3D];
-            return mousePosition;
+            return map[mousePosition3D];
         }
     }
 
@@ -533,27 +532,22 @@ public abstract class CustomGridMaker<TCell> : MonoBehaviour where TCell : TileC
                 .Translate(offsets[i].x, offsets[i].y).Union();
         }
 
-        RectGrid<TCell> grid = shape.Rectangle(dimensions[length - 1].x, dimensions[length - 1].y)
+        return shape.Rectangle(dimensions[length - 1].x, dimensions[length - 1].y)
             .Translate(offsets[length - 1].x, offsets[length - 1].y).EndShape();
-
-        return grid;
     }
 
     private WindowedMap<RectPoint> CreateWindowedMap()
     {
-        WindowedMap<RectPoint> windowedMap;
         var width = cellPrefab.Dimensions.x;
         var height = cellPrefab.Dimensions.y;
         var vector = new Vector2(width, height);
 
         // FlipXY puts grid X on the vertical screen axis. ReflectAboutX then inverts that axis.
         // Spacing scales the cell size per axis, so a factor of 1 gives touching cells.
-        windowedMap = new RectMap(vector.HadamardMul(cellSpacingFactor))
+        return new RectMap(vector.HadamardMul(cellSpacingFactor))
             .FlipXY()
             .ReflectAboutX()
             .WithWindow(centerRect);
-
-        return windowedMap;
     }
 
     private void AlignGridSize()

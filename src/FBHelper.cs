@@ -84,22 +84,19 @@ public class FBHelper {
 	/// </summary>
 	public static JSONNode TopFriendsByLevel {
 		get {
-			JSONObject emptyJsonObject = new JSONObject();
-			return fetchingData ? emptyJsonObject : topFriendsByLevelData;
+			return fetchingData ? new JSONObject() : topFriendsByLevelData;
 		}
 	}
 
 	public static JSONArray AllFriends {
 		get {
-			JSONArray emptyJsonObject = new JSONArray();
-			return fetchingData ? emptyJsonObject : allFriendsData;
+			return fetchingData ? new JSONArray() : allFriendsData;
 		}
 	}
 
 	public static Dictionary<string, Texture2D> ProfilePictures {
 		get {
-			Dictionary<string, Texture2D> emptyDic = new Dictionary<string, Texture2D>();
-			return fetchingData ? emptyDic : pictures;
+			return fetchingData ? new Dictionary<string, Texture2D>() : pictures;
 		}
 	}
 

@@ -76,8 +76,7 @@ public class LevelManager : Singleton<LevelManager> {
                 }
             }
             // A copy is returned so callers can't change the cached list.
-            List<string> ret = new List<string>(targets);
-            return ret;
+            return new List<string>(targets);
         }
     }
     public List<string> Clues {
@@ -89,8 +88,7 @@ public class LevelManager : Singleton<LevelManager> {
                     clues.Add(clue.Value);
                 }
             }
-            List<string> ret = new List<string>(clues);
-            return ret;
+            return new List<string>(clues);
         }
     }
     public int HintsAllowed {
@@ -117,8 +115,7 @@ public class LevelManager : Singleton<LevelManager> {
                 }
             }
             // The list is copied, but the char arrays inside are the same objects as the cache.
-            List<char[]> ret = new List<char[]>(grid);
-            return ret;
+            return new List<char[]>(grid);
         }
     }
     public Dictionary<string, Vector2i> CluePositions {
@@ -127,12 +124,10 @@ public class LevelManager : Singleton<LevelManager> {
             if (cluePositions == null) {
                 cluePositions = new Dictionary<string, Vector2i>();
                 foreach (JSONNode key in puzzle["cluePositions"].Keys) {
-                    Vector2i temp = new Vector2i(puzzle["cluePositions"][key.Value]["x"].AsInt, puzzle["cluePositions"][key.Value]["y"].AsInt);
-                    cluePositions.Add(key.Value, temp);
+                    cluePositions.Add(key.Value, new Vector2i(puzzle["cluePositions"][key.Value]["x"].AsInt, puzzle["cluePositions"][key.Value]["y"].AsInt));
                 }
             }
-            Dictionary<string, Vector2i> ret = new Dictionary<string, Vector2i>(cluePositions);
-            return ret;
+            return new Dictionary<string, Vector2i>(cluePositions);
         }
     }
     public List<string> Words {
@@ -144,15 +139,13 @@ public class LevelManager : Singleton<LevelManager> {
                     words.Add(word.ToUpper());
                 }
             }
-            List<string> ret = new List<string>(words);
-            return ret;
+            return new List<string>(words);
         }
     }
     public List<string> ExtraWords {
         set { extraWords = value; }
         get {
-            List<string> ret = new List<string>(extraWords);
-            return ret;
+            return new List<string>(extraWords);
         }
     }
     public Vector2i Dimension {

@@ -263,9 +263,7 @@ public class LevelSelectionLogic : MonoBehaviour
         {
             b.onClick.AddListener(() =>
             {
-                Popup popup;
-                
-                popup = Popup.ConfirmPurchase(
+                Popup popup = Popup.ConfirmPurchase(
                     GameObject.Find("Canvas"), 
                     "Oops!", 
                     "<color=red>Level " + levelIndex + " is locked.</color>\n\n" +

@@ -60,8 +60,7 @@ public class MenuViewController : MonoBehaviour
         // The picture is only ever shown here, never hidden, so logging out is handled in FBLogin.
         if (FBHelper.IsLoggedIn && FBHelper.UserPicture != null)
         {
-            Texture2D image = FBHelper.UserPicture;
-            userPicture.texture = image;
+            userPicture.texture = FBHelper.UserPicture;
             userPicture.transform.parent.gameObject.SetActive(true);
         }
 
@@ -204,8 +203,7 @@ public class MenuViewController : MonoBehaviour
             {
                 if (FBHelper.UserPicture != null)
                 {
-                    Texture2D image = FBHelper.UserPicture;
-                    userPicture.texture = image;
+                    userPicture.texture = FBHelper.UserPicture;
                     userPicture.transform.parent.gameObject.SetActive(true);
                 }
             });

@@ -22,8 +22,7 @@ public class ProbabilityController
             probabilityArray[i] = items[i].Percent;
         }
 
-        int index = GetRandom(probabilityArray);
-        return index;
+        return GetRandom(probabilityArray);
     }
 
     /// <summary>

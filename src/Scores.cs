@@ -143,8 +143,7 @@ public class Scores : MonoBehaviour
                 // A friend without a loaded picture keeps the prefab's default image.
                 if (FBHelper.ProfilePictures.Count > 0 && FBHelper.ProfilePictures[fd.id] != null)
                 {
-                    Texture2D image = FBHelper.ProfilePictures[fd.id];
-                    go.transform.Find("picture").GetComponent<RawImage>().texture = image;
+                    go.transform.Find("picture").GetComponent<RawImage>().texture = FBHelper.ProfilePictures[fd.id];
                 }
 
                 go.transform.Find("name").GetComponent<Text>().text = fd.name;
@@ -168,8 +167,7 @@ public class Scores : MonoBehaviour
 
         if (FBHelper.UserPicture != null)
         {
-            Texture2D image = FBHelper.UserPicture;
-            userPicture.texture = image;
+            userPicture.texture = FBHelper.UserPicture;
             userPicture.gameObject.SetActive(true);
         }
 

@@ -22,7 +22,7 @@ public class Shop : MonoBehaviour
 	{
 		canvasGameobject = GameObject.Find("Canvas");
 
-		GameObject moneyBagObj = Instantiate(moneyBagPrefab) as GameObject;
+		GameObject moneyBagObj = Instantiate(moneyBagPrefab);
 		moneyBagObj.transform.SetParent(moneyBagContainer.transform,false);
 
 		//Iterating through IAP Catalog
@@ -30,7 +30,7 @@ public class Shop : MonoBehaviour
 
 		foreach(var product in allProducts.allProducts)
 		{
-			GameObject iapShoppingItem = Instantiate(shoppingItemPrefab) as GameObject;
+			GameObject iapShoppingItem = Instantiate(shoppingItemPrefab);
 			IAPButton iapButton = iapShoppingItem.GetComponent<IAPButton>();
 			iapShoppingItem.transform.SetParent(productsContainer.transform, false);
 			iapButton.productId = product.id;
@@ -66,7 +66,7 @@ public class Shop : MonoBehaviour
 
 		foreach (JSONNode product in products.Children)
 		{
-			GameObject iapShoppingItem = Instantiate(shoppingItemPrefab) as GameObject;
+			GameObject iapShoppingItem = Instantiate(shoppingItemPrefab);
 			iapShoppingItem.GetComponent<IAPButton>().enabled = false;
 			iapShoppingItem.transform.SetParent(productsContainer.transform, false);
 

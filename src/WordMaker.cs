@@ -202,7 +202,7 @@ public class WordMaker : CustomGridMaker<LetterTextTile>
         }
         else
         {
-            foreach (string word in (Singleton<LevelManager>.Instance.Words as List<string>))
+            foreach (string word in Singleton<LevelManager>.Instance.Words)
             {
                 if (!wordsCompleted.Contains(word))
                 {
@@ -324,7 +324,7 @@ public class WordMaker : CustomGridMaker<LetterTextTile>
 
         ChangeSelectedCellsTextColor(textColor);
 
-        bool isValidWord = (Singleton<LevelManager>.Instance.Words as List<string>).Contains(potentialWord);
+        bool isValidWord = Singleton<LevelManager>.Instance.Words.Contains(potentialWord);
         if (isValidWord && !wordsCompleted.Contains(potentialWord))
         {
             if (currentHintWord != null && (string)potentialWord == currentHintWord)

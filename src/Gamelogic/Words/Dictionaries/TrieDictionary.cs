@@ -374,7 +374,7 @@ namespace Gamelogic.Words.Dictionaries
 
 			// True for any path in the tree, including a whole word or an empty prefix, since
 			// every path leads to at least one word end.
-			return Traverse(rootNode, 0, prefix, out currentNode) ? true : false;
+			return Traverse(rootNode, 0, prefix, out currentNode);
 		}
 
 		public IList<Word> GetAllWords()
