@@ -683,7 +683,7 @@ public class LevelManager : Singleton<LevelManager> {
         // The listener is invoked once right away so the first tutorial step shows without a tap.
         tutorial.next.onClick.Invoke();
     }
-    #region NEW_CODE
+    #region EXTRA WORDS
     public void CheckExtraWord(string generatedString, GameObject lastSelectedPoint) {
         // On the first check of a level (ShowTargets empties the list), this loads the words saved
         // for this map and level, or stores an empty array under that key if none exist. For map

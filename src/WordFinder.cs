@@ -141,8 +141,7 @@ public partial class WordFinder : CustomGridMaker<LetterTextTile> {
         stringGrid.TransformValues((string c) => null);
 
         wordsCompleted = new List<string>();
-        // This is the level's own list, not a copy, so marking found words below also changes
-        // LevelManager.Instance.Words.
+        // Words hands out a copy, so marking found words below changes only this list.
         validWordsList = LevelManager.Instance.Words;
         validWordsText.text = string.Empty;
 

@@ -1,8 +1,3 @@
-#region using
-
-
-#endregion using
-
 namespace SimpleJSON
 {
     /// <summary>
